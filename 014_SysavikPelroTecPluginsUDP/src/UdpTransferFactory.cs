@@ -1,0 +1,16 @@
+namespace Sysavik.PelroTec.Plugins.UDP
+{
+    public static class UdpTransferFactory
+    {
+        public static UdpTransfer GetTransfer(int localPort)
+        {
+            // Zero gives a private socket per request; otherwise the shared fixed-port sockets are
+            // used.
+            if (localPort == 0) {
+                return new UdpClient();
+            } else {
+                return new UdpServer();
+            }
+        }
+    }
+}
