@@ -1,4 +1,4 @@
-using System.Linq;
+using System;
 using PluginHost;
 using Sysavik.PelroTec.Plugins.API;
 using Xunit;
@@ -25,6 +25,21 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 			var r = TestHost.Scan("DnsPlugin", "localhost");
 			Assert.Equal(ResultState.Active, r.State);
 			Assert.StartsWith("Address resolved in", r.Details);
+		}
+
+		[Fact]
+		public void DnsReversesAnAddressAndRejectsAnEmptyOne() {
+			var r = TestHost.Scan("DnsPlugin", "127.0.0.1");
+			Assert.Equal(ResultState.Active, r.State);
+			Assert.Contains(Environment.NewLine + "Host: ", r.Details);
+			Assert.Equal(Scanner.EmptyAddressError, TestHost.Scan("DnsPlugin", "").ErrorCode);
+		}
+
+		[Fact]
+		public void PingAnswersFromLoopback() {
+			var r = TestHost.Scan("PingPlugin", "127.0.0.1");
+			Assert.Equal(ResultState.Active, r.State);
+			Assert.StartsWith("Reply from 127.0.0.1", r.Details);
 		}
 	}
 }
