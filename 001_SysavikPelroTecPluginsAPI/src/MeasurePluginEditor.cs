@@ -8,10 +8,9 @@ namespace Sysavik.PelroTec.Plugins.API {
 		}
 
 		public void Init(ScannerOptions options) {
-			var opt = (ValueOptions)options;
 			// Measure is passed straight to SelectedIndex, so the combo item order must match the
 			// MeasureType values.
-			Measure = opt.Measure;
+			Measure = options.Measure;
 			// In wizard mode the panel is hidden and collapsed to zero height.
 			if (options.IsWizard) {
 				Visible = false;
@@ -20,8 +19,7 @@ namespace Sysavik.PelroTec.Plugins.API {
 		}
 
 		public void Apply(ScannerOptions options) {
-			var opt = (ValueOptions)options;
-			opt.Measure = Measure;
+			options.Measure = Measure;
 		}
 
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
