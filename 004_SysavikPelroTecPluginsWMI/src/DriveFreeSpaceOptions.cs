@@ -28,7 +28,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
 
         public override MeasurementUnit DefaultUnit
         {
-            get { return MeasurementUnit.Mb; }
+            get { return MeasurementUnit.MBytes; }
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
 
         protected override WmiOperation Operation
         {
-            get { return WmiOperation.Get; }
+            get { return WmiOperation.Minimum; }
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
 
         protected override WmiOperation Operation
         {
-            get { return WmiOperation.Enumerate; }
+            get { return WmiOperation.Maximum; }
         }
 
         protected override string GetDetails(List<PropertyData> props)

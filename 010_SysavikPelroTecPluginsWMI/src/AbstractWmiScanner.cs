@@ -54,8 +54,9 @@ namespace Sysavik.PelroTec.Plugins.WMI
         /// Values that are null or cannot be converted to Int64 are skipped rather than failing the
         /// scan.
         /// </summary>
-        protected virtual bool DecodeValue(PropertyData prop, out long value)
+        protected virtual bool DecodeValue(PropertyData prop, out long value, out string stringValue)
         {
+            stringValue = prop.Value != null ? prop.Value.ToString() : null;
             if (prop.Value != null)
             {
                 try
@@ -117,7 +118,8 @@ namespace Sysavik.PelroTec.Plugins.WMI
                         foreach (var prop in props)
                         {
                             long value;
-                            if (DecodeValue(prop, out value))
+                            string stringValue;
+                            if (DecodeValue(prop, out value, out stringValue))
                                 values.Add(value);
                         }
  
@@ -147,7 +149,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
                 var value = values[i];
                 // Between is assumed inclusive; with range 0..0 only a value of zero marks the
                 // host inactive.
-                if (IsInactiveByValue && Between(value, InactiveMinValue, InactiveMaxValue))
+                if (IsInactiveByValue && ScannerUtils.Between(value, InactiveMinValue, InactiveMaxValue))
                     hasInactive = true;
                 else
                     hasActive = true;

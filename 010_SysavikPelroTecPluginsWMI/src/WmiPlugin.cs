@@ -32,7 +32,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
         {
             // Editor pages are returned in the order they are yielded.
             yield return new WmiPluginEditor();
-            yield return new StoreValuePluginEditor();
+            yield return new MeasurePluginEditor();
             yield return new MeasurementUnitPluginEditor();
             yield return new GeneralPluginEditor();
         }
