@@ -42,14 +42,14 @@ namespace Sysavik.PelroTec.Plugins.Web {
 			string measure = loader.GetStringDef("Measure", "");
 			if (measure == "content-length") {
 				Measure = UriMeasureType.ContentLength;
-				Unit = MeasurementUnit.bytes;
+				Unit = MeasurementUnit.Bytes;
 			} else if (measure == "status-code")
 				Measure = UriMeasureType.StatusCode;
 			else if (measure == "value")
 				Measure = UriMeasureType.ValueFromContent;
 			else {
 				Measure = UriMeasureType.ConnectionTime;
-				Unit = MeasurementUnit.ms;
+				Unit = MeasurementUnit.MSec;
 			}
 
 			ValuePrefix = loader.GetStringDef("ValuePrefix", "");

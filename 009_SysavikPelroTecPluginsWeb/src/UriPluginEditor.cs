@@ -103,11 +103,11 @@ namespace Sysavik.PelroTec.Plugins.Web {
 		/// </summary>
 		private void edMeasure_SelectedIndexChanged(object sender, EventArgs e) {
 			if (Measure == UriMeasureType.ConnectionTime)
-				ValuePluginEditor.Unit = MeasurementUnit.ms;
+				ValuePluginEditor.Unit = MeasurementUnit.MSec;
 			else if (Measure == UriMeasureType.ContentLength)
-				ValuePluginEditor.Unit = MeasurementUnit.bytes;
+				ValuePluginEditor.Unit = MeasurementUnit.Bytes;
 			else
-				ValuePluginEditor.Unit = MeasurementUnit.NoUnits;
+				ValuePluginEditor.Unit = MeasurementUnit.None;
 			ValuePluginEditor.Multiplier = 1;
 			UpdateState();
 		}

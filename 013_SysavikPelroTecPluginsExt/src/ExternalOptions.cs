@@ -40,7 +40,7 @@ namespace Sysavik.PelroTec.Plugins.Ext
 
         public override MeasurementUnit DefaultUnit
         {
-            get { return MeasurementUnit.Duration; }
+            get { return MeasurementUnit.MSec; }
         }
 
         public override void Save(IOptionsWriter writer)

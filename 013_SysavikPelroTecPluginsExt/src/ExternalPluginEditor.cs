@@ -122,11 +122,11 @@ namespace Sysavik.PelroTec.Plugins.Ext
         {
             if (edMeasure.SelectedIndex == 0)
             {
-                ValuePluginEditor.Unit = MeasurementUnit.Duration;
+                ValuePluginEditor.Unit = MeasurementUnit.MSec;
             }
             else
             {
-                ValuePluginEditor.Unit = MeasurementUnit.Value;
+                ValuePluginEditor.Unit = MeasurementUnit.None;
             }
             ValuePluginEditor.Multiplier = 1;
 
