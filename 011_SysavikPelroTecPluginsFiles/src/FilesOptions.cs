@@ -18,17 +18,17 @@ namespace Sysavik.PelroTec.Plugins.Files
       if (sm == "size")
       {
         Measure = FilesMeasureType.TotalSize;
-        MeasurementUnit = API.MeasurementUnit.Megabyte;
+        Unit = API.MeasurementUnit.MBytes;
       }
       else if (sm == "speed")
       {
         Measure = FilesMeasureType.ReadSpeed;
-        MeasurementUnit = API.MeasurementUnit.MegabytesPerSecond;
+        Unit = API.MeasurementUnit.MBytesPerSec;
       }
       else
       {
         Measure = FilesMeasureType.Count;
-        MeasurementUnit = API.MeasurementUnit.Unit;
+        Unit = API.MeasurementUnit.Pieces;
       }
       Mask = loader.GetStringDef("Mask", "");
       NotOlderDays = loader.GetIntDef("NotOlderDays", 0);

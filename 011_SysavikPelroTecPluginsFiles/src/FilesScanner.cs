@@ -45,7 +45,7 @@ namespace Sysavik.PelroTec.Plugins.Files
       }
       catch (Exception ex)
       {
-        OnError(API.ErrorCodes.ExceptionOccured, ex);
+        OnError(API.Scanner.UnknownError, ex);
       }
     }
     
@@ -55,7 +55,7 @@ namespace Sysavik.PelroTec.Plugins.Files
       {
         if (String.IsNullOrEmpty(Address))
         {
-          OnError(API.ErrorCodes.ObjectIsRequired, "");
+          OnError(API.Scanner.EmptyAddressError, "");
           return;
         }
         // A path ending in a slash or backslash is never taken as a file, only as a folder.
@@ -81,7 +81,7 @@ namespace Sysavik.PelroTec.Plugins.Files
         {
           // A total cut short by the timeout is reported as an error, not as a partial result.
           case FilesMeasureType.TotalSize:
-            if (IsTimeOut()) OnError(API.ErrorCodes.Timeout, ""); 
+            if (IsTimeOut()) OnError(API.Scanner.TimeoutError, ""); 
             else OnSucceeded(size, String.Format("{0} bytes in {1} files.", size, count));
             break;
           case FilesMeasureType.ReadSpeed:
@@ -104,7 +104,7 @@ namespace Sysavik.PelroTec.Plugins.Files
             }
             else if (IsTimeOut())
             {
-              OnError(API.ErrorCodes.Timeout, "");
+              OnError(API.Scanner.TimeoutError, "");
             }
             else
             {
@@ -113,14 +113,14 @@ namespace Sysavik.PelroTec.Plugins.Files
             }
             break;
           default:
-            if (IsTimeOut()) OnError(API.ErrorCodes.Timeout, ""); 
+            if (IsTimeOut()) OnError(API.Scanner.TimeoutError, ""); 
             else OnSucceeded(count, "");
             break;
         }
       }
       catch (Exception ex)
       {
-        OnError(API.ErrorCodes.ExceptionOccured, ex);
+        OnError(API.Scanner.UnknownError, ex);
       }
     }
 
