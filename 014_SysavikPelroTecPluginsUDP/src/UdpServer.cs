@@ -25,11 +25,18 @@ namespace Sysavik.PelroTec.Plugins.UDP
 
         private static readonly Dictionary<EndPoint, SocketPackages> localSockets = new Dictionary<EndPoint, SocketPackages>();
 
+        private readonly int localPort;
+
+        public UdpServer(int localPort)
+        {
+            this.localPort = localPort;
+        }
+
         public override UdpPacket Send(byte[] sendBuffer, IPAddress ip, int port, bool checkRemotePort, UdpCallbackDelegate callback)
         {
-            // The bind port is the port argument, which is also the destination port. IPv4 and
-            // IPv6 targets get separate wildcard keys.
-            EndPoint endPoint = new IPEndPoint(ip.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any, port);
+            // The bind port is localPort; port is the destination port. IPv4 and IPv6 targets get
+            // separate wildcard keys.
+            EndPoint endPoint = new IPEndPoint(ip.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any, localPort);
 
             // One static lock covers the table, every packet set and all callbacks, so a
             // completion on another thread waits until the packet is registered below.

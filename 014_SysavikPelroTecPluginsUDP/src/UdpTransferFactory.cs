@@ -4,12 +4,12 @@ namespace Sysavik.PelroTec.Plugins.UDP
     {
         public static UdpTransfer GetTransfer(int localPort)
         {
-            // Zero gives a private socket per request; otherwise the shared fixed-port sockets are
-            // used.
+            // Zero gives a private socket per request; otherwise the shared socket bound to
+            // localPort is used.
             if (localPort == 0) {
                 return new UdpClient();
             } else {
-                return new UdpServer();
+                return new UdpServer(localPort);
             }
         }
     }
