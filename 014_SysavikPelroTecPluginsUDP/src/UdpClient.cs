@@ -63,6 +63,10 @@ namespace Sysavik.PelroTec.Plugins.UDP
                 try {
                     socket.EndSendTo(res);
                 } catch (Exception ex) {
+                    // The reply may have closed the socket before this send completed.
+                    if (socket == null) {
+                        return;
+                    }
                     Close();
                     callback(null, 0, 0, ex);
                 }
@@ -90,24 +94,25 @@ namespace Sysavik.PelroTec.Plugins.UDP
             }
 
             /// <summary>
-            /// Both calls are wrapped because the socket may already be closed; socket ends up null
-            /// either way.
+            /// Both calls are wrapped because the socket may already be closed; socket is null
+            /// before the close, so a callback failing on the closed socket sees it.
             /// </summary>
             private void Close()
             {
-                if (socket != null) {
+                var s = socket;
+                socket = null;
+                if (s != null) {
                     try {
-                        socket.Close();
+                        s.Close();
                     } catch {
                         //ignore
                     }
                     try {
-                        socket.Dispose();
+                        s.Dispose();
                     } catch {
                         //ignore
                     }
                 }
-                socket = null;
             }
 
             public override void Cancel()
