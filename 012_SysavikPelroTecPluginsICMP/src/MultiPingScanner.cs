@@ -156,7 +156,7 @@ namespace Sysavik.PelroTec.Plugins.ICMP
                 ScanResult scanResult = scanResults[i];
                 if (scanResult != null)
                 {
-                    if (scanResult.State == ResultState.Succeeded)
+                    if (scanResult.State == ResultState.Active)
                     {
                         count++;
                         totalTime += scanResult.LongValue;
