@@ -183,12 +183,18 @@ namespace Sysavik.PelroTec.Plugins.SQL
 	    }
 
 	    /// <summary>
-	    /// Backed by the additional connection string box, not the ODBC combo.
+	    /// Backed by the ODBC combo for ODBC and by the additional connection string box for the
+	    /// other types.
 	    /// </summary>
 	    public string ConnectionString
 	    {
-            get { return edAdditionalConnectionString.Text.Trim(); }
-            set { edAdditionalConnectionString.Text = value; }
+            get { return ConnectionStringBox.Text.Trim(); }
+            set { ConnectionStringBox.Text = value; }
+	    }
+
+	    private Control ConnectionStringBox
+	    {
+            get { return DBType == DatabaseType.ODBC ? (Control)edConnectionString : edAdditionalConnectionString; }
 	    }
 
 	    public string Query
@@ -516,7 +522,7 @@ namespace Sysavik.PelroTec.Plugins.SQL
 			// 
 			// edConnectionString
 			// 
-			this.edConnectionString.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.edConnectionString.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
 			this.edConnectionString.FormattingEnabled = true;
 			this.edConnectionString.Location = new System.Drawing.Point(3, 191);
 			this.edConnectionString.Name = "edConnectionString";

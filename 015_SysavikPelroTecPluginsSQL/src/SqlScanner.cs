@@ -215,7 +215,7 @@ namespace Sysavik.PelroTec.Plugins.SQL
                         }
                         else
                         {
-                            cb.UserName = account.GetFinalUser(Address);
+                            cb.Username = account.GetFinalUser(Address);
                             cb.Password = ScannerUtils.SecureStringToString(account.Password);
                         }
 

@@ -83,8 +83,8 @@ namespace PluginHost {
 			ScanResult result = null;
 			using (var done = new ManualResetEvent(false)) {
 				var scanner = plugin.CreateScanner(address, account, options, (s, r, u) => {
-					if (result == null) result = r;
-					done.Set();
+					// Only the first report counts: a late second one (e.g. a worker aborted at exit) finds done disposed.
+					if (result == null) { result = r; done.Set(); }
 				}, null);
 				scanner.BeginScan();
 				while (!done.WaitOne(100))
