@@ -100,15 +100,18 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 			}, "DbType=MSSQL");
 		}
 
-		[Theory]
-		[InlineData("DbType=ODBC", "ConnectionString=Driver={PostgreSQL Unicode};Server=127.0.0.1")]
-		[InlineData("DbType=PostgreSQL", "Port=5433")]
-		public void OptionsSurviveInitAndApply(params string[] pairs) {
-			var saved = Edit(ed => { }, pairs);
-			foreach (var pair in pairs) {
-				var key = pair.Substring(0, pair.IndexOf('='));
-				Assert.Equal(pair, key + "=" + saved[key]);
-			}
+		[Fact]
+		public void OdbcConnectionStringUsesDropDown() {
+			var saved = Edit(ed => {
+				Assert.Equal("DSN=a", ed.Controls["edConnectionString"].Text);
+				ed.Controls["edConnectionString"].Text = "Driver={PostgreSQL Unicode};Server=127.0.0.1";
+			}, "DbType=ODBC", "ConnectionString=DSN=a");
+			Assert.Equal("Driver={PostgreSQL Unicode};Server=127.0.0.1", saved["ConnectionString"]);
+		}
+
+		[Fact]
+		public void NonDefaultPortSurvivesInitAndApply() {
+			Assert.Equal("5433", Edit(ed => { }, "DbType=PostgreSQL", "Port=5433")["Port"]);
 		}
 	}
 }
