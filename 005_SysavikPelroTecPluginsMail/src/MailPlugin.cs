@@ -32,7 +32,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
         {
             // Only the Count unit looks at Measure and picks a message-count key. Every other unit
             // reports under ResponseTime.
-            if (options.Unit == MeasurementUnit.Count)
+            if (options.Unit == MeasurementUnit.Pieces)
             {
                 switch (options.Measure)
                 {

@@ -27,7 +27,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
 
             // SMTP can only measure response time, so the list shows index 0 whatever Measure
             // holds.
-            if (mailOptions.Unit == MeasurementUnit.ResponseTime || mailOptions.Protocol == MailProtocol.SMTP)
+            if (mailOptions.Unit == MeasurementUnit.MSec || mailOptions.Protocol == MailProtocol.SMTP)
             {
                 edMeasure.SelectedIndex = 0;
             }
@@ -62,20 +62,20 @@ namespace Sysavik.PelroTec.Plugins.Mail
             // SMTP always stores response time, even if a count was selected.
             if (edMeasure.SelectedIndex == 0 || mailOptions.Protocol == MailProtocol.SMTP)
             {
-                mailOptions.Unit = MeasurementUnit.ResponseTime;
-                mailOptions.Measure = MeasureType.Plain;
+                mailOptions.Unit = MeasurementUnit.MSec;
+                mailOptions.Measure = MeasureType.Current;
             }
             else
             {
                 if (edMeasure.SelectedIndex == 2)
                 {
-                    mailOptions.Unit = MeasurementUnit.Count;
+                    mailOptions.Unit = MeasurementUnit.Pieces;
                     mailOptions.Measure = MeasureType.NumberOfNewMessages;
                 }
                 else
                 {
-                    mailOptions.Unit = MeasurementUnit.Count;
-                    mailOptions.Measure = MeasureType.Plain;
+                    mailOptions.Unit = MeasurementUnit.Pieces;
+                    mailOptions.Measure = MeasureType.Current;
                 }
             }
         }

@@ -173,7 +173,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
             stopwatch.Stop();
             var t = stopwatch.ElapsedMilliseconds;
 
-            if (options.Unit == MeasurementUnit.Count)
+            if (options.Unit == MeasurementUnit.Pieces)
             {
                 if (messageCount >= 0)
                     OnSucceeded(messageCount, msg);
@@ -281,9 +281,9 @@ namespace Sysavik.PelroTec.Plugins.Mail
                 }
                 AuthPOP3 (options.DestUser, options.DestPassword);
 
-                SendCommandSMTP("LIST");
-                result = SendCommandSMTP("TOP 196 0");
-                SendCommandSMTP("QUIT");
+                SendCommandPOP3Multiline("LIST");
+                result = SendCommandPOP3Multiline("TOP 196 0");
+                SendCommandPOP3("QUIT");
             }
 
             return result;
@@ -371,6 +371,23 @@ namespace Sysavik.PelroTec.Plugins.Mail
         {
             SendCommand(command);
             return ReadResponsePOP3(stream);
+        }
+
+        private string SendCommandPOP3Multiline(string command)
+        {
+            var responseBuilder = new StringBuilder(SendCommandPOP3(command));
+            responseBuilder.Append('\n');
+
+            // A multi-line reply such as LIST or TOP runs after its "+OK" line to a line holding
+            // only "."; end of stream also ends it.
+            string line;
+            while ((line = ReadLineASCI(stream)).Length > 0 && line.TrimEnd('\r') != ".")
+            {
+                responseBuilder.Append(line);
+                responseBuilder.Append('\n');
+            }
+
+            return responseBuilder.ToString();
         }
 
         private string SendCommandSMTP(string command)
