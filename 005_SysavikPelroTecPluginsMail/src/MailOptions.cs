@@ -95,6 +95,9 @@ namespace Sysavik.PelroTec.Plugins.Mail
 			if (!String.IsNullOrEmpty(DestHost))
 				writer.SetString("DestHost", DestHost);
 				
+			if (DestPort != Default_POP3_SSL_Port)
+				writer.SetInt("DestPort", DestPort);
+				
 			if (!String.IsNullOrEmpty(DestUser))
 				writer.SetString("DestUser", DestUser);
 				
