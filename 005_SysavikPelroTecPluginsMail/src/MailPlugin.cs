@@ -30,7 +30,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
 
         public override string GetSucceedKey(ScannerOptions options)
         {
-            // Only the Count unit looks at Measure and picks a message-count key. Every other unit
+            // Only the Pieces unit looks at Measure and picks a message-count key. Every other unit
             // reports under ResponseTime.
             if (options.Unit == MeasurementUnit.Pieces)
             {

@@ -157,7 +157,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
 
         private void Process()
         {
-            // -1 means no count was obtained. SMTP never sets it, so a Count measure with SMTP
+            // -1 means no count was obtained. SMTP never sets it, so a Pieces measure with SMTP
             // reports UnableToGetNumberOfMessagesError.
             int messageCount = -1;
 
