@@ -10,6 +10,7 @@ namespace Sysavik.PelroTec.Plugins.API
         BitsPerSec, KBitsPerSec, MBitsPerSec, GBitsPerSec, BytesPerSec, KBytesPerSec, MBytesPerSec, GBytesPerSec,
         Hz, KHz, MHz, GHz, Celsius, TenthsCelsius, Fahrenheit, TenthsFahrenheit,
         Nm, Mkm, Mm, Sm, Dm, M, Km, mA, A, mV, V, W, KW, MW, GW,
-        NSec, MkSec, MSec, TenMSec, Sec, Min, Hours, Days, Months, Years
+        NSec, MkSec, MSec, TenMSec, Sec, Min, Hours, Days, Months, Years,
+        DeciBit
     }
 }

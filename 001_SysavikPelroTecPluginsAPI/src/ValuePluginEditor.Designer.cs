@@ -102,7 +102,10 @@ namespace Sysavik.PelroTec.Plugins.API {
             "Seconds (sec)",
             "Minutes (min)",
             "Hours (h)",
-            "Days (d)"});
+            "Days (d)",
+            "Months (mo)",
+            "Years (y)",
+            "Decibels (dB)"});
 			this.edMeasurementUnit.Location = new System.Drawing.Point(118, 31);
 			this.edMeasurementUnit.Name = "edMeasurementUnit";
 			this.edMeasurementUnit.Size = new System.Drawing.Size(320, 21);

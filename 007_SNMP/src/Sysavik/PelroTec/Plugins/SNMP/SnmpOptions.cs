@@ -37,7 +37,7 @@ namespace Sysavik.PelroTec.Plugins.SNMP
       if (string.IsNullOrEmpty(oid))
       {
         oid = StringResolver.ResolveString(2031761232);
-        MeasurementUnit = MeasurementUnit.DeciBit;
+        Unit = MeasurementUnit.DeciBit;
       }
       OidList.Add(oid);
 

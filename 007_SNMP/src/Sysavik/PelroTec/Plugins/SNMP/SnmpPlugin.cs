@@ -29,7 +29,7 @@ namespace Sysavik.PelroTec.Plugins.SNMP
     {
       // Editor pages are returned in this order.
       yield return new SnmpPluginEditor();
-      yield return new StoreValuePluginEditor();
+      yield return new MeasurePluginEditor();
       yield return new MeasurementUnitPluginEditor();
       yield return new GeneralPluginEditor();
     }

@@ -1,0 +1,21 @@
+using Sysavik.PelroTec.Plugins.API;
+
+namespace Sysavik.PelroTec.Plugins.SNMP
+{
+    public partial class SnmpScanner
+    {
+        /// <summary>
+        /// What SendUdpMessage sends: the request itself, or the SNMPv3 discovery that comes first.
+        /// </summary>
+        private enum RequestKind
+        {
+            SnmpMessage,
+            SnmpMessageRequestReportMessage
+        }
+
+        private static bool Between(long value, long from, long to)
+        {
+            return ScannerUtils.Between(value, from, to);
+        }
+    }
+}
