@@ -105,7 +105,7 @@ namespace Sysavik.PelroTec.Plugins.API {
             "Days (d)",
             "Months (mo)",
             "Years (y)",
-            "Decibels (dB)"});
+            "DeciBit"});
 			this.edMeasurementUnit.Location = new System.Drawing.Point(118, 31);
 			this.edMeasurementUnit.Name = "edMeasurementUnit";
 			this.edMeasurementUnit.Size = new System.Drawing.Size(320, 21);

@@ -1,5 +1,3 @@
-using Sysavik.PelroTec.Plugins.API;
-
 namespace Sysavik.PelroTec.Plugins.SNMP
 {
     public partial class SnmpScanner
@@ -11,11 +9,6 @@ namespace Sysavik.PelroTec.Plugins.SNMP
         {
             SnmpMessage,
             SnmpMessageRequestReportMessage
-        }
-
-        private static bool Between(long value, long from, long to)
-        {
-            return ScannerUtils.Between(value, from, to);
         }
     }
 }

@@ -298,7 +298,7 @@ namespace Sysavik.PelroTec.Plugins.SNMP
                                 }
 
                                 // Check where it is a inactive value (if needed)
-                                if (options.InactiveByValue && Between(value, options.InactiveMinValue, options.InactiveMaxValue))
+                                if (options.InactiveByValue && ScannerUtils.Between(value, options.InactiveMinValue, options.InactiveMaxValue))
                                 {
                                     foundInactive = true;
                                 }
