@@ -71,19 +71,11 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		/// given values back (defaults are not written).
 		/// </summary>
 		[Theory]
-		[InlineData("Measure=speed Mask=*.cs NotOlderDays=3")]
+		[InlineData("Mask=*.cs Measure=speed NotOlderDays=3")]
 		[InlineData("")]
 		public void InitThenApplyKeepsOptions(string pairs) {
-			var plugin = Program.FindPlugin("FilesPlugin");
-			var given = new KeyValueOptions(pairs.Split(' '));
-			var target = plugin.LoadOptions(new KeyValueOptions(new[] { "Measure=size", "Mask=x", "NotOlderDays=9" }));
-			using (var form = Program.CreateEditForm(plugin, plugin.LoadOptions(given)))
-				foreach (var editor in form.Controls[0].Controls.OfType<IPluginEditor>())
-					editor.Apply(target);
-			var saved = new KeyValueOptions(new string[0]);
-			target.Save(saved);
-			foreach (var key in new[] { "Measure", "Mask", "NotOlderDays" })
-				Assert.Equal(given.GetStringDef(key, null), saved.GetStringDef(key, null));
+			var saved = TestHost.Edit("FilesPlugin", pairs.Split(' '), null, "Measure=size", "Mask=x", "NotOlderDays=9");
+			Assert.Equal(pairs.Split(' ').Where(p => p.Length > 0), saved.Where(p => p.StartsWith("M") || p.StartsWith("NotOlderDays")));
 		}
 	}
 

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Windows.Forms;
 using PluginHost;
 using Sysavik.PelroTec.Plugins.API;
 using Xunit;
@@ -16,6 +18,24 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		public static ScanResult ScanAs(string pluginClass, string address, Account account, params string[] pairs) {
 			var plugin = Program.FindPlugin(pluginClass);
 			return Program.Scan(plugin, address, plugin.LoadOptions(new KeyValueOptions(pairs)), account);
+		}
+
+		/// <summary>
+		/// Opens the host's edit form on the pairs, lets change act on it, applies every editor to
+		/// options loaded from targetPairs and returns what those save, as sorted "Key=Value" pairs.
+		/// </summary>
+		public static string[] Edit(string pluginClass, string[] pairs, Action<Form> change = null, params string[] targetPairs) {
+			var plugin = Program.FindPlugin(pluginClass);
+			var target = plugin.LoadOptions(new KeyValueOptions(targetPairs));
+			using (var form = Program.CreateEditForm(plugin, plugin.LoadOptions(new KeyValueOptions(pairs)))) {
+				form.Show();
+				if (change != null) change(form);
+				foreach (var editor in form.Controls[0].Controls.OfType<IPluginEditor>())
+					editor.Apply(target);
+			}
+			var saved = new KeyValueOptions(new string[0]);
+			target.Save(saved);
+			return saved.Values.Select(p => p.Key + "=" + p.Value).OrderBy(p => p, StringComparer.Ordinal).ToArray();
 		}
 	}
 

@@ -135,16 +135,7 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 	[Collection("Editors")]
 	public class MailEditorTests {
 		static string Edit(string[] pairs, Action<Func<string, Control>> change) {
-			var plugin = Program.FindPlugin("MailPlugin");
-			var options = plugin.LoadOptions(new KeyValueOptions(pairs));
-			using (var form = Program.CreateEditForm(plugin, options)) {
-				change(name => form.Controls.Find(name, true)[0]);
-				foreach (var editor in form.Controls[0].Controls.OfType<IPluginEditor>())
-					editor.Apply(options);
-			}
-			var saved = new KeyValueOptions(new string[0]);
-			options.Save(saved);
-			return string.Join(" ", saved.Values.OrderBy(p => p.Key).Select(p => p.Key + "=" + p.Value));
+			return string.Join(" ", TestHost.Edit("MailPlugin", pairs, form => change(name => form.Controls.Find(name, true)[0]), pairs));
 		}
 
 		[Fact]

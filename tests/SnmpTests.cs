@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using PluginHost;
@@ -88,20 +89,7 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		[InlineData("2031761226=1.3.6.1.2.1.1.3.0", "2031761256=3", "2031761559=shaaes", "2031761574=2031761468", "2031761595=2031761519",
 			"2031761417=shaauthpass", "2031761436=aesprivpass", "Unit=DeciBit")]
 		public void InitThenApplyKeepsEveryField(params string[] pairs) {
-			var plugin = Program.FindPlugin("SnmpPlugin");
-			var options = plugin.LoadOptions(new KeyValueOptions(pairs));
-			var editors = plugin.GetEditors().ToList();
-			using (var parent = new Panel()) {
-				foreach (var editor in editors)
-					parent.Controls.Add((Control)editor);
-				foreach (var editor in editors)
-					editor.Init(options);
-				foreach (var editor in editors)
-					editor.Apply(options);
-			}
-			var saved = new KeyValueOptions(new string[0]);
-			options.Save(saved);
-			Assert.Equal(pairs.Concat(new[] { "Timeout=5" }).OrderBy(p => p), saved.Values.Select(p => p.Key + "=" + p.Value).OrderBy(p => p));
+			Assert.Equal(pairs.Concat(new[] { "Timeout=5" }).OrderBy(p => p, StringComparer.Ordinal), TestHost.Edit("SnmpPlugin", pairs));
 		}
 	}
 }

@@ -68,18 +68,8 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 	[Collection("Editors")]
 	public class SqlEditorTests {
 		// Runs the SQL page as the host shows it, lets change act on it, then applies and saves.
-		static Dictionary<string, string> Edit(Action<Control> change, params string[] pairs) {
-			var plugin = Program.FindPlugin("SqlPlugin");
-			var options = plugin.LoadOptions(new KeyValueOptions(pairs));
-			using (var form = Program.CreateEditForm(plugin, options)) {
-				form.Show();
-				var editor = form.Controls[0].Controls.OfType<IPluginEditor>().First(e => e.GetType().Name == "SqlPluginEditor");
-				change((Control)editor);
-				editor.Apply(options);
-				var saved = new KeyValueOptions(new string[0]);
-				options.Save(saved);
-				return saved.Values;
-			}
+		static string[] Edit(Action<Control> change, params string[] pairs) {
+			return TestHost.Edit("SqlPlugin", pairs, form => change(form.Controls[0].Controls[0]));
 		}
 
 		[Fact]
@@ -106,12 +96,12 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 				Assert.Equal("DSN=a", ed.Controls["edConnectionString"].Text);
 				ed.Controls["edConnectionString"].Text = "Driver={PostgreSQL Unicode};Server=127.0.0.1";
 			}, "DbType=ODBC", "ConnectionString=DSN=a");
-			Assert.Equal("Driver={PostgreSQL Unicode};Server=127.0.0.1", saved["ConnectionString"]);
+			Assert.Contains("ConnectionString=Driver={PostgreSQL Unicode};Server=127.0.0.1", saved);
 		}
 
 		[Fact]
 		public void NonDefaultPortSurvivesInitAndApply() {
-			Assert.Equal("5433", Edit(ed => { }, "DbType=PostgreSQL", "Port=5433")["Port"]);
+			Assert.Contains("Port=5433", Edit(ed => { }, "DbType=PostgreSQL", "Port=5433"));
 		}
 	}
 }

@@ -121,38 +121,20 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 
 	[Collection("Editors")]
 	public class UdpMultiPingEditorTests {
-		/// <summary>
-		/// Opens the host's edit form on the pairs, lets change act on it, applies the editors to
-		/// fresh options and returns what those save.
-		/// </summary>
-		static Dictionary<string, string> Edit(string pluginClass, string[] pairs, Action<Form> change) {
-			var plugin = Program.FindPlugin(pluginClass);
-			using (var form = Program.CreateEditForm(plugin, plugin.LoadOptions(new KeyValueOptions(pairs)))) {
-				form.Show();
-				change(form);
-				var applied = plugin.LoadOptions(new KeyValueOptions(new string[0]));
-				foreach (var editor in form.Controls[0].Controls.OfType<IPluginEditor>())
-					editor.Apply(applied);
-				var saved = new KeyValueOptions(new string[0]);
-				applied.Save(saved);
-				return saved.Values;
-			}
-		}
-
 		[Fact]
 		public void UdpEditorKeepsPortLocalPortAndMessage() {
-			var v = Edit("UdpPlugin", new[] { "Port=7", "LocalPort=4000", "Message=ping %HOST%" }, f => { });
-			Assert.Equal("7", v["Port"]);
-			Assert.Equal("4000", v["LocalPort"]);
-			Assert.Equal("ping %HOST%", v["Message"]);
+			var v = TestHost.Edit("UdpPlugin", new[] { "Port=7", "LocalPort=4000", "Message=ping %HOST%" });
+			Assert.Contains("Port=7", v);
+			Assert.Contains("LocalPort=4000", v);
+			Assert.Contains("Message=ping %HOST%", v);
 		}
 
 		[Fact]
 		public void MultiPingFewerRequestsLowerSufficientResponses() {
-			var v = Edit("MultiPingPlugin", new[] { "RequestCount=5", "ResponseCount=4" },
+			var v = TestHost.Edit("MultiPingPlugin", new[] { "RequestCount=5", "ResponseCount=4" },
 				f => ((NumericUpDown)f.Controls.Find("edCount", true)[0]).Value = 2);
-			Assert.Equal("2", v["RequestCount"]);
-			Assert.Equal("2", v["ResponseCount"]);
+			Assert.Contains("RequestCount=2", v);
+			Assert.Contains("ResponseCount=2", v);
 		}
 	}
 }

@@ -149,25 +149,17 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 	public class UriExternalEditorTests {
 		[Fact]
 		public void UriEditorKeepsOptionsAndDrivesValueEditor() {
-			var plugin = Program.FindPlugin("UriPlugin");
-			var options = plugin.LoadOptions(new KeyValueOptions(new[] { "Authorization=basic", "Measure=value", "ValuePrefix=Load:" }));
-			using (var form = Program.CreateEditForm(plugin, options)) {
-				var editors = form.Controls[0].Controls;
-				var fresh = plugin.LoadOptions(new KeyValueOptions(new string[0]));
-				foreach (var editor in editors.OfType<IPluginEditor>())
-					editor.Apply(fresh);
-				var saved = new KeyValueOptions(new string[0]);
-				fresh.Save(saved);
-				Assert.Equal("basic", saved.Values["Authorization"]);
-				Assert.Equal("value", saved.Values["Measure"]);
-				Assert.Equal("Load:", saved.Values["ValuePrefix"]);
+			var given = new[] { "Authorization=basic", "Measure=value", "ValuePrefix=Load:" };
+			Assert.Subset(new HashSet<string>(TestHost.Edit("UriPlugin", given)), new HashSet<string>(given));
 
+			TestHost.Edit("UriPlugin", given, form => {
+				var editors = form.Controls[0].Controls;
 				var value = editors.OfType<ValuePluginEditor>().Single();
 				value.Multiplier = 7;
 				((ComboBox)editors[0].Controls["edMeasure"]).SelectedIndex = 2;
 				Assert.Equal(MeasurementUnit.Bytes, value.Unit);
 				Assert.Equal(1, value.Multiplier);
-			}
+			});
 		}
 
 		[Fact]

@@ -71,14 +71,7 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		[InlineData("DriveFreeSpacePlugin", "Drives=E:", "Timeout=9")]
 		[InlineData("TemperaturePlugin", "Timeout=9", "Unit=Fahrenheit")]
 		public void EditorsKeepTheOptions(string pluginClass, params string[] pairs) {
-			var plugin = Program.FindPlugin(pluginClass);
-			var target = plugin.LoadOptions(new KeyValueOptions(new string[0]));
-			using (var form = Program.CreateEditForm(plugin, plugin.LoadOptions(new KeyValueOptions(pairs))))
-				foreach (var editor in form.Controls[0].Controls.OfType<IPluginEditor>())
-					editor.Apply(target);
-			var writer = new KeyValueOptions(new string[0]);
-			target.Save(writer);
-			Assert.Equal(pairs, writer.Values.Select(p => p.Key + "=" + p.Value).OrderBy(p => p, StringComparer.Ordinal));
+			Assert.Equal(pairs, TestHost.Edit(pluginClass, pairs));
 		}
 	}
 }
