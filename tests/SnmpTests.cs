@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System;
 using System.Linq;
-using System.Windows.Forms;
 using PluginHost;
 using Sysavik.PelroTec.Plugins.API;
 using Xunit;

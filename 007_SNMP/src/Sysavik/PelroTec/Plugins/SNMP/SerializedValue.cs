@@ -159,11 +159,6 @@ namespace Sysavik.PelroTec.Plugins.SNMP
             this.bytes = bytes;
         }
 
-        public byte[] GetBytes()
-        {
-            return bytes;
-        }
-
         internal override byte[] GetContent()
         {
             return bytes;

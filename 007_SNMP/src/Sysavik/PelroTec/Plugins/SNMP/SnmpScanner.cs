@@ -274,10 +274,8 @@ namespace Sysavik.PelroTec.Plugins.SNMP
                     }
                     else
                     {
-                        // The "byte count" slot is filled with the port argument and not with
-                        // count.
                         resultMessage.Append(string.Format(" from SNMP agent {0}, byte count: {1}, time: {2}",
-                            this.destinationIp, port, resultTimeToLive));
+                            this.destinationIp, count, resultTimeToLive));
 
                         bool foundInactive = false;
                         bool foundActive = false;

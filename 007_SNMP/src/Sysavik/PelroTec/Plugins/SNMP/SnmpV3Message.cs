@@ -183,6 +183,9 @@ namespace Sysavik.PelroTec.Plugins.SNMP
             contextEngineId = scopedPdu.ReadBytes(0x04);
             contextName = scopedPdu.ReadBytes(0x04);
             GetPdu().Decode(scopedPdu);
+            // Only a Report may come back below the request's security level (RFC 3412 7.2).
+            if (authentication != null && GetPdu().GetPduType() != PduType.Report && (flag & AuthFlag) == 0)
+                throw new CryptographicException("The reply is not authenticated");
         }
 
         private void SetEngineClock(SecurityParameters parameters)
