@@ -86,24 +86,24 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		}
 
 		/// <summary>
-		/// A permanent neighbour entry (test range address) on the machine's own interface sends nothing.
+		/// A permanent neighbour entry for 127.0.0.1 on the machine's own interface sends nothing.
 		/// </summary>
 		[Fact]
 		public void CachedAddressGivesItsMac() {
 			var dev = NetworkInterface.GetAllNetworkInterfaces().First(n => n.OperationalStatus == OperationalStatus.Up
 				&& n.NetworkInterfaceType != NetworkInterfaceType.Loopback).Name;
-			Ip("neigh replace 198.51.100.23 lladdr 02:00:5e:10:20:30 dev " + dev + " nud permanent");
+			Ip("neigh replace 127.0.0.1 lladdr 02:00:5e:10:20:30 dev " + dev + " nud permanent");
 			try {
-				var r = TestHost.Scan("ArpPlugin", "198.51.100.23");
+				var r = TestHost.Scan("ArpPlugin", "127.0.0.1");
 				Assert.Equal(ResultState.Active, r.State);
 				Assert.Equal("MAC: 02-00-5E-10-20-30", r.Details);
 			} finally {
-				Ip("neigh del 198.51.100.23 dev " + dev);
+				Ip("neigh del 127.0.0.1 dev " + dev);
 			}
 		}
 
 		[Theory]
-		[InlineData("198.51.100.24", 20)]
+		[InlineData("127.0.0.2", 20)]
 		[InlineData("[::1]", 50001)]
 		public void UncachedOrIPv6OnlyAddressFails(string address, int code) {
 			Assert.Equal(code, TestHost.Scan("ArpPlugin", address).ErrorCode);

@@ -134,14 +134,14 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 
 	[Collection("Editors")]
 	public class MailEditorTests {
-		static string Edit(string[] pairs, Action<Func<string, Control>> change) {
-			return string.Join(" ", TestHost.Edit("MailPlugin", pairs, form => change(name => form.Controls.Find(name, true)[0]), pairs));
+		static string Edit(string[] pairs, Action<Func<string, Control>> change, params string[] targetPairs) {
+			return string.Join(" ", TestHost.Edit("MailPlugin", pairs, form => change(name => form.Controls.Find(name, true)[0]), targetPairs));
 		}
 
 		[Fact]
 		public void InitThenApplyKeepsOptions() {
 			const string all = "DestPort=110 Port=1143 Protocol=IMAP Store=NumberOfNewMessages Timeout=7 Unit=Pieces UseSSL=False";
-			Assert.Equal(all, Edit(all.Split(' '), c => Assert.Equal(2, ((ComboBox)c("edMeasure")).SelectedIndex)));
+			Assert.Equal(all, Edit(all.Split(' '), c => Assert.Equal(2, ((ComboBox)c("edMeasure")).SelectedIndex), "DestPort=110"));
 		}
 
 		[Fact]

@@ -11,7 +11,7 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 	/// </summary>
 	public class WmiTests {
 		static WmiTests() {
-			var repository = Path.Combine(Path.GetTempPath(), "wmi-tests-" + Guid.NewGuid().ToString("N"));
+			var repository = Path.Combine(Path.GetTempPath(), "sysavik-wmi-tests");
 			Directory.CreateDirectory(Path.Combine(repository, "root", "cimv2"));
 			Directory.CreateDirectory(Path.Combine(repository, "root", "WMI"));
 			File.WriteAllText(Path.Combine(repository, "root", "cimv2", "Win32_Volume.txt"),
