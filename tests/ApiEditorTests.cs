@@ -8,27 +8,23 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 	[Collection("Editors")]
 	public class ApiEditorTests {
 		/// <summary>
-		/// Adds the editors to one parent, as the host does, then Init and Apply on fresh options and
-		/// returns what those options save.
+		/// The editors under one parent, as the host adds them: Init from the given options, Apply onto
+		/// fresh ones, whose Save gives the given pairs back.
 		/// </summary>
-		internal static string EditAndSave(ScannerOptions given, ScannerOptions target, params IPluginEditor[] editors) {
-			using (var parent = new Panel()) {
-				foreach (var editor in editors) parent.Controls.Add((Control)editor);
-				foreach (var editor in editors) editor.Init(given);
-				foreach (var editor in editors) editor.Apply(target);
-			}
-			var writer = new KeyValueOptions(new string[0]);
-			target.Save(writer);
-			return string.Join(" ", writer.Values.Select(p => p.Key + "=" + p.Value).OrderBy(p => p));
-		}
-
 		[Fact]
 		public void GeneralValueAndMeasureEditorsKeepTheOptions() {
 			var pairs = new[] { "Timeout=9", "CheckCount=2", "CheckDelay=300", "Unit=KBytes", "Store=Delta",
 				"Regex=(\\d+)", "Multiplier=0.5", "InactiveByValue=True", "InactiveMinValue=-3", "InactiveMaxValue=7" };
-			var saved = EditAndSave(new ValueOptions(new KeyValueOptions(pairs)), new ValueOptions(new KeyValueOptions(new string[0])),
-				new GeneralPluginEditor(), new ValuePluginEditor(), new MeasurePluginEditor());
-			Assert.Equal(string.Join(" ", pairs.OrderBy(p => p)), saved);
+			var target = new ValueOptions(new KeyValueOptions(new string[0]));
+			var editors = new IPluginEditor[] { new GeneralPluginEditor(), new ValuePluginEditor(), new MeasurePluginEditor() };
+			using (var parent = new Panel()) {
+				foreach (var editor in editors) parent.Controls.Add((Control)editor);
+				foreach (var editor in editors) editor.Init(new ValueOptions(new KeyValueOptions(pairs)));
+				foreach (var editor in editors) editor.Apply(target);
+			}
+			var saved = new KeyValueOptions(new string[0]);
+			target.Save(saved);
+			Assert.Equal(pairs.OrderBy(p => p), saved.Values.Select(p => p.Key + "=" + p.Value).OrderBy(p => p));
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -7,7 +6,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
-using PluginHost;
 using Sysavik.PelroTec.Plugins.API;
 using Xunit;
 
@@ -68,11 +66,11 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 
 		[Fact]
 		public void LocalPortIsTheSourcePortAndIsReleased() {
-			int local;
-			using (var free = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-				local = ((IPEndPoint)free.Client.LocalEndPoint).Port;
 			using (var silent = new UdpPeer(false))
 			using (var echo = new UdpPeer(true)) {
+				int local;
+				using (var free = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+					local = ((IPEndPoint)free.Client.LocalEndPoint).Port;
 				var r = TestHost.Scan("UdpPlugin", "127.0.0.1:" + silent.Port, "LocalPort=" + local, "Timeout=1");
 				Assert.Equal(20, r.ErrorCode);
 				Assert.Equal(local, silent.From.Port);

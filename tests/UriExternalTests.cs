@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -141,7 +142,12 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 
 		[Fact]
 		public void CommandOutlivingTimeoutIsKilled() {
-			Assert.Equal(20, Shell("127.0.0.1", "exec sleep 5", "Timeout=1").ErrorCode);
+			var pidFile = Path.GetTempFileName();
+			Assert.Equal(20, Shell("127.0.0.1", "echo $$ > " + pidFile + "; exec sleep 5", "Timeout=1").ErrorCode);
+			// Killed: gone, or a zombie (empty command line) until it is reaped.
+			var cmdline = "/proc/" + File.ReadAllText(pidFile).Trim() + "/cmdline";
+			File.Delete(pidFile);
+			Assert.True(SpinWait.SpinUntil(() => !File.Exists(cmdline) || File.ReadAllText(cmdline) == "", 2000));
 		}
 	}
 

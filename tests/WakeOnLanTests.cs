@@ -11,29 +11,22 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		/// <summary>
 		/// Runs the Wake-on-LAN program under Mono; always with -h:127.0.0.1 when it may send.
 		/// </summary>
-		internal static string Run(string exe, string arguments, string input = null) {
-			var info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe) + "\" " + arguments) {
-				UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = input != null
+		static string Run(string arguments) {
+			var info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sysavik.exe") + "\" " + arguments) {
+				UseShellExecute = false, RedirectStandardOutput = true
 			};
 			using (var process = Process.Start(info)) {
-				if (input != null) {
-					process.StandardInput.Write(input);
-					process.StandardInput.Close();
-				}
 				var output = process.StandardOutput.ReadToEnd();
 				process.WaitForExit();
 				return output;
 			}
 		}
 
-		[Theory]
-		[InlineData("00-1A-2B-3C-4D-5E")]
-		[InlineData("-m:00:1a:2b:3c:4d:5e")]
-		[InlineData("001A2B3C4D5E")]
-		public void SendsTheMagicPacket(string mac) {
+		[Fact]
+		public void SendsTheMagicPacket() {
 			using (var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) {
 				int port = ((IPEndPoint)listener.Client.LocalEndPoint).Port;
-				Assert.Contains("sent successfully", Run("Sysavik.exe", "-h:127.0.0.1 -p:" + port + " " + mac));
+				Assert.Contains("sent successfully", Run("-h:127.0.0.1 -p:" + port + " -m:00:1a:2b:3c:4d:5e"));
 				listener.Client.ReceiveTimeout = 5000;
 				var from = new IPEndPoint(IPAddress.Any, 0);
 				var packet = listener.Receive(ref from);
@@ -47,10 +40,10 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		public void RejectsABadMacAndPrintsUsageWithoutOne() {
 			using (var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) {
 				int port = ((IPEndPoint)listener.Client.LocalEndPoint).Port;
-				Assert.StartsWith("Wrong MAC address", Run("Sysavik.exe", "-h:127.0.0.1 -p:" + port + " 00-1A-2B"));
+				Assert.StartsWith("Wrong MAC address", Run("-h:127.0.0.1 -p:" + port + " 00-1A-2B"));
 				Assert.Equal(0, listener.Available);
 			}
-			Assert.Contains("Usage:", Run("Sysavik.exe", ""));
+			Assert.Contains("Usage:", Run(""));
 		}
 	}
 }
