@@ -37,6 +37,29 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 			target.Save(saved);
 			return saved.Values.Select(p => p.Key + "=" + p.Value).OrderBy(p => p, StringComparer.Ordinal).ToArray();
 		}
+
+		/// <summary>
+		/// Clicks the form's named button and answers the modal dialog that it opens, from a timer that
+		/// ticks inside the dialog's loop: types the texts into its boxes, then presses OK or Cancel.
+		/// Returns the texts that the dialog showed, or null when none opened.
+		/// </summary>
+		public static string[] Browse(Form form, string button, bool ok, params string[] typed) {
+			string[] shown = null;
+			using (var timer = new Timer { Interval = 50 }) {
+				timer.Tick += (s, e) => {
+					var dialog = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Modal);
+					if (dialog == null) return;
+					timer.Stop();
+					var boxes = dialog.Controls[0].Controls.OfType<TextBox>().ToArray();
+					shown = boxes.Select(b => b.Text).ToArray();
+					for (int i = 0; i < Math.Min(boxes.Length, typed.Length); i++) boxes[i].Text = typed[i];
+					((Button)(ok ? dialog.AcceptButton : dialog.CancelButton)).PerformClick();
+				};
+				timer.Start();
+				((Button)form.Controls.Find(button, true)[0]).PerformClick();
+			}
+			return shown;
+		}
 	}
 
 	public class DnsPingTests {

@@ -86,8 +86,15 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		[InlineData("2031761226=1.3.6.1.2.1.1.5.0", "2031761256=1", "2031761274=secret", "2031761605=True", "2031761631=-5", "2031761654=7")]
 		[InlineData("2031761226=1.3.6.1.2.1.1.3.0", "2031761256=3", "2031761559=shaaes", "2031761574=2031761468", "2031761595=2031761519",
 			"2031761417=shaauthpass", "2031761436=aesprivpass", "Unit=DeciBit")]
-		public void InitThenApplyKeepsEveryField(params string[] pairs) {
-			Assert.Equal(pairs.Concat(new[] { "Timeout=5" }).OrderBy(p => p, StringComparer.Ordinal), TestHost.Edit("SnmpPlugin", pairs));
+		public void InitThenApplyKeepsEveryFieldAndTheBrowsedOid(params string[] pairs) {
+			string[] shown = null;
+			var saved = TestHost.Edit("SnmpPlugin", pairs, form => {
+				TestHost.Browse(form, "btMibBrowser", false, "1.3.6.1.2.1.1.4.0");
+				shown = TestHost.Browse(form, "btMibBrowser", true, "1.3.6.1.2.1.1.6.0");
+			});
+			Assert.Equal(new[] { pairs[0].Substring(11) }, shown);
+			pairs[0] = "2031761226=1.3.6.1.2.1.1.6.0";
+			Assert.Equal(pairs.Concat(new[] { "Timeout=5" }).OrderBy(p => p, StringComparer.Ordinal), saved);
 		}
 	}
 }

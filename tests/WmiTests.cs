@@ -65,9 +65,22 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 
 	[Collection("Editors")]
 	public class WmiEditorTests {
+		[Fact]
+		public void BrowserEditsNamespaceAndQuery() {
+			string[] pairs = { "CheckCount=2", "InactiveByValue=True", "InactiveMaxValue=7", "InactiveMinValue=-3",
+				"Namespace=root\\CIMv2", "Query=SELECT * FROM Win32_Volume", "Store=Delta", "Timeout=9", "Unit=KBytes" };
+			string[] shown = null;
+			var saved = TestHost.Edit("WmiPlugin", pairs, form => {
+				TestHost.Browse(form, "btWmiBrowser", false, "root\\x", "SELECT x FROM y");
+				shown = TestHost.Browse(form, "btWmiBrowser", true, "root\\WMI", "SELECT * FROM MSAcpi_ThermalZoneTemperature");
+			});
+			Assert.Equal(new[] { "root\\CIMv2", "SELECT * FROM Win32_Volume" }, shown);
+			pairs[4] = "Namespace=root\\WMI";
+			pairs[5] = "Query=SELECT * FROM MSAcpi_ThermalZoneTemperature";
+			Assert.Equal(pairs, saved);
+		}
+
 		[Theory]
-		[InlineData("WmiPlugin", "CheckCount=2", "InactiveByValue=True", "InactiveMaxValue=7", "InactiveMinValue=-3",
-			"Namespace=root\\CIMv2", "Query=SELECT * FROM Win32_Volume", "Store=Delta", "Timeout=9", "Unit=KBytes")]
 		[InlineData("DriveFreeSpacePlugin", "Drives=E:", "Timeout=9")]
 		[InlineData("TemperaturePlugin", "Timeout=9", "Unit=Fahrenheit")]
 		public void EditorsKeepTheOptions(string pluginClass, params string[] pairs) {

@@ -8,6 +8,8 @@ using System.Security;
 using System.Threading;
 using System.Windows.Forms;
 using Sysavik.PelroTec.Plugins.API;
+using Sysavik.PelroTec.Plugins.SNMP;
+using Sysavik.PelroTec.Plugins.WMI;
 
 namespace PluginHost {
 	/// <summary>
@@ -95,9 +97,14 @@ namespace PluginHost {
 
 		/// <summary>
 		/// The editors are added to one parent before Init is called, so that an editor can find its
-		/// siblings through Parent; OK applies each and prints what Save writes.
+		/// siblings through Parent; OK applies each and prints what Save writes. The WMI and SNMP
+		/// options get the program's browsers (here TextBrowser) before Init.
 		/// </summary>
 		public static Form CreateEditForm(Plugin plugin, ScannerOptions options) {
+			var wmiOptions = options as WmiOptions;
+			if (wmiOptions != null) wmiOptions.WmiBrowser = new TextBrowser();
+			var snmpOptions = options as SnmpOptions;
+			if (snmpOptions != null) snmpOptions.MibBrowser = new TextBrowser();
 			var form = new Form { Text = plugin.Name, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
 			var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, WrapContents = false };
 			var editors = plugin.GetEditors().ToList();

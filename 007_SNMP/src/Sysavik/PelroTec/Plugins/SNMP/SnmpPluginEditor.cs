@@ -22,7 +22,6 @@ namespace Sysavik.PelroTec.Plugins.SNMP
         {
             var opt = (SnmpOptions)options;
             mibBrowser = opt.MibBrowser;
-            btMibBrowser.Enabled = mibBrowser != null;
             edOid.Text = opt.OidList[0];
             // The list holds SNMPv1, SNMPv2c and SNMPv3, whose value is 3.
             edVersion.SelectedIndex = opt.Version == SnmpVersion.SNMPv3 ? 2 : (int)opt.Version;
