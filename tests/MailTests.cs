@@ -103,12 +103,12 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		[Fact]
 		public void SmtpSendsAndChecksDelivery() {
 			var smtp = new MailPeer("220 hi", null, "EHLO", "502 no", "HELO 127.0.0.1", "250 hi", "AUTH LOGIN", "334 VXNlcm5hbWU6",
-				"dQ==", "334 UGFzc3dvcmQ6", "cA==", "235 ok", "MAIL From: a@x.org", "250 ok", "RCPT To: b@x.org", "250 ok",
+				"dQ==", "334 UGFzc3dvcmQ6", "cA==", "235 ok", "MAIL From: <a@x.org>", "250 ok", "RCPT To: <b@x.org>", "250 ok",
 				"DATA", "354 go", "Subject: Test message", null, "Test message", null, ".", "250 queued", "QUIT", "221 bye", "", "500 what");
-			var pop = new MailPeer("+OK", null, "USER d", "+OK", "PASS dp", "+OK", "LIST", "+OK 1\r\n1 90\r\n.", "TOP 196 0",
+			var pop = new MailPeer("+OK", null, "USER d", "+OK", "PASS dp", "+OK", "LIST", "+OK 2\r\n1 90\r\n2 120\r\n.", "TOP 2 0",
 				"+OK\r\nSubject: Test message\r\n\r\n.", "QUIT", "+OK bye", "", "-ERR what");
-			var r = Scan(smtp, "Protocol=SMTP", "SendEMail=true", "FromEMail=a@x.org", "DestEMail=b@x.org", "CheckDelivery=true",
-				"DestHost=127.0.0.1", "DestPort=" + pop.Port, "DestUseSSL=false", "DestUser=d", "DestPassword=dp");
+			var r = Scan(smtp, "Protocol=SMTP", "SendEMail=true", "FromEMail=a@x.org", "FromName=A", "DestEMail=b@x.org", "DestName=B",
+				"CheckDelivery=true", "DestHost=127.0.0.1", "DestPort=" + pop.Port, "DestUseSSL=false", "DestUser=d", "DestPassword=dp");
 			Assert.Equal(ResultState.Active, r.State);
 			Assert.Equal("EHLO HELO AUTH dQ== cA== MAIL RCPT DATA Subject: Test . QUIT", Commands(smtp));
 			Assert.Equal("USER PASS LIST TOP QUIT", Commands(pop));

@@ -254,8 +254,8 @@ namespace Sysavik.PelroTec.Plugins.Mail
             {
                 var fromEmail = new MailAddress (options.FromEMail, options.FromName);
                 var toEmail = new MailAddress (options.DestEMail, options.DestName);
-                SendCommandSMTP ("MAIL From: " + fromEmail);
-                SendCommandSMTP("RCPT To: " + toEmail);
+                SendCommandSMTP ("MAIL From: <" + fromEmail.Address + ">");
+                SendCommandSMTP("RCPT To: <" + toEmail.Address + ">");
                 SendCommandSMTP("DATA");
                 // SendCommand appends the final CRLF, so the message ends with CRLF "." CRLF and
                 // the server should then answer 250.
@@ -281,8 +281,9 @@ namespace Sysavik.PelroTec.Plugins.Mail
                 }
                 AuthPOP3 (options.DestUser, options.DestPassword);
 
-                SendCommandPOP3Multiline("LIST");
-                result = SendCommandPOP3Multiline("TOP 196 0");
+                // The last data line of LIST, "<number> <size>", names the newest message.
+                string[] list = SendCommandPOP3Multiline("LIST").Trim().Split('\n');
+                result = SendCommandPOP3Multiline("TOP " + list[list.Length - 1].Split(' ')[0] + " 0");
                 SendCommandPOP3("QUIT");
             }
 
