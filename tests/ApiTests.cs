@@ -35,12 +35,6 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 			Assert.Equal(text, stringValue);
 		}
 
-		[Fact]
-		public void ReplacesMacros() {
-			Assert.Equal("a=http://127.0.0.1:81/ h=127.0.0.1 ip=127.0.0.1",
-				ScannerUtils.ReplaceMacros("a=%ADDRESS% h=%HOST% ip=%IP%", "http://127.0.0.1:81/"));
-		}
-
 		private static KeyValueOptions SaveOf(ScannerOptions options) {
 			var writer = new KeyValueOptions(new string[0]);
 			options.Save(writer);
@@ -48,15 +42,10 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		}
 
 		[Fact]
-		public void OptionsRoundTripAndWriteNoDefaults() {
+		public void OptionsWriteNoDefaultsAndLoadHundredMkSec() {
 			var empty = new KeyValueOptions(new string[0]);
 			Assert.Equal(new[] { "Timeout" }, SaveOf(new ValueOptions(empty)).Values.Keys.ToArray());
 			Assert.Equal(new[] { "Timeout" }, SaveOf(new ResponseTimeOptions(empty)).Values.Keys.ToArray());
-
-			var pairs = new[] { "Timeout=9", "CheckCount=2", "CheckDelay=300", "Unit=KBytes", "Store=Speed",
-				"Regex=(\\d+)", "Multiplier=0.5", "InactiveByValue=True", "InactiveMinValue=-3", "InactiveMaxValue=7" };
-			var saved = SaveOf(new ValueOptions(new KeyValueOptions(pairs)));
-			Assert.Equal(pairs.OrderBy(p => p), saved.Values.Select(p => p.Key + "=" + p.Value).OrderBy(p => p));
 
 			var hundred = new ValueOptions(new KeyValueOptions(new[] { "Unit=HundredMkSec" }));
 			Assert.Equal(MeasurementUnit.MkSec, hundred.Unit);

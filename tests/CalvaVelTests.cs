@@ -55,12 +55,12 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 
 		[Theory]
 		[InlineData("SEND_FAX\n+15550100\n1\nline1\n", "Wrong Format.")]
+		// A count that is no number fails with int.Parse's message.
 		[InlineData("SEND_SMS\n+15550100\ntwo\nline1\n", null)]
 		public void FailureExitsOneWithMessageOnly(string input, string message) {
 			string output;
 			Assert.Equal(1, Run(input, out output));
-			if (message != null)
-				Assert.Equal(message, output);
+			Assert.Equal(message ?? Assert.Throws<FormatException>(() => int.Parse("two")).Message, output);
 			Assert.False(File.Exists(Path.Combine(dir, "outbox.txt")));
 		}
 	}

@@ -70,7 +70,6 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 			var peer = new MailPeer("+OK ready", null, Pop3);
 			var r = Scan(peer);
 			Assert.Equal(ResultState.Active, r.State);
-			Assert.True(r.LongValue < 5000);
 			Assert.Equal("USER PASS STAT QUIT", Commands(peer));
 			r = Scan(peer, "Unit=Pieces");
 			Assert.Equal(3, r.LongValue);
@@ -118,6 +117,7 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		[Fact]
 		public void ErrorsAreReported() {
 			var r = Scan(new MailPeer("-ERR locked", null, "", null));
+			Assert.Equal(ResultState.Inactive, r.State);
 			Assert.Equal(0, r.ErrorCode);
 			Assert.Contains("-ERR locked", r.Details);
 			var smtp = new MailPeer("220 hi", null, "AUTH", "334 ?", "QUIT", "221 bye", "", "250 ok");

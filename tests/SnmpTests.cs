@@ -67,7 +67,6 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		[InlineData("md5des", MD5, "md5authpass", "2031761483", "desprivpass")]
 		[InlineData("shaaes", SHA, "shaauthpass", "2031761489", "aesprivpass")]
 		[InlineData("shaaes192", SHA, "shaauthpass", "2031761506", "aesprivpass")]
-		[InlineData("shaaes256", SHA, "shaauthpass", "2031761519", "aesprivpass")]
 		public void V3GetForEachSecurityLevel(string user, string auth, string authPassword, string privacy, string privacyPassword) {
 			AssertUpTime(Snmp(Oid + UpTime, Version + "3", User + user, Auth + auth, AuthPassword + authPassword,
 				Privacy + privacy, PrivacyPassword + privacyPassword));

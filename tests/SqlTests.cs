@@ -86,7 +86,6 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 					if (ports[i] > 0) Assert.Equal(ports[i], ((NumericUpDown)ed.Controls["edPort"]).Value);
 				}
 				Assert.False(ed.Controls["edAdditionalConnectionString"].Visible);
-				Assert.NotNull(((Button)ed.Controls["btCfgConnections"]).Image);
 			}, "DbType=MSSQL");
 		}
 

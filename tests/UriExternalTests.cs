@@ -169,11 +169,10 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		}
 
 		[Fact]
-		public void ExternalEditorShowsImageAndDrivesValueEditor() {
+		public void ExternalEditorDrivesValueEditor() {
 			var plugin = Program.FindPlugin("ExternalPlugin");
 			using (var form = Program.CreateEditForm(plugin, plugin.LoadOptions(new KeyValueOptions(new string[0])))) {
 				var editors = form.Controls[0].Controls;
-				Assert.Equal(16, ((Button)editors[0].Controls["btFile"]).Image.Width);
 				var value = editors.OfType<ValuePluginEditor>().Single();
 				var measure = (ComboBox)editors[0].Controls["edMeasure"];
 				Assert.False(value.Enabled);

@@ -9,9 +9,10 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 	/// <summary>
 	/// Scans through the WMI plug-ins over instance files in a repository that the tests write.
 	/// </summary>
-	public class WmiTests {
-		static WmiTests() {
-			var repository = Path.Combine(Path.GetTempPath(), "sysavik-wmi-tests");
+	public class WmiTests : IDisposable {
+		readonly string repository = Path.Combine(Path.GetTempPath(), "sysavik-wmi-" + Guid.NewGuid().ToString("N"));
+
+		public WmiTests() {
 			Directory.CreateDirectory(Path.Combine(repository, "root", "cimv2"));
 			Directory.CreateDirectory(Path.Combine(repository, "root", "WMI"));
 			File.WriteAllText(Path.Combine(repository, "root", "cimv2", "Win32_Volume.txt"),
@@ -19,6 +20,10 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 			File.WriteAllText(Path.Combine(repository, "root", "WMI", "MSAcpi_ThermalZoneTemperature.txt"),
 				"CurrentTemperature\n3032\n");
 			Environment.SetEnvironmentVariable("WMI_REPOSITORY", repository);
+		}
+
+		public void Dispose() {
+			Directory.Delete(repository, true);
 		}
 
 		[Theory]

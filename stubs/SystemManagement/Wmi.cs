@@ -23,11 +23,9 @@ namespace System.Management {
 	public class ManagementScope {
 		public ManagementScope(string path, ConnectionOptions options) {
 			Path = path;
-			Options = options;
 		}
 
 		public string Path { get; private set; }
-		public ConnectionOptions Options { get; private set; }
 	}
 
 	public class EnumerationOptions {
