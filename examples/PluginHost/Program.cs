@@ -101,10 +101,11 @@ namespace PluginHost {
 		/// options get the program's browsers (here TextBrowser) before Init.
 		/// </summary>
 		public static Form CreateEditForm(Plugin plugin, ScannerOptions options) {
+			var browser = new TextBrowser();
 			var wmiOptions = options as WmiOptions;
-			if (wmiOptions != null) wmiOptions.WmiBrowser = new TextBrowser();
+			if (wmiOptions != null) wmiOptions.WmiBrowser = browser;
 			var snmpOptions = options as SnmpOptions;
-			if (snmpOptions != null) snmpOptions.MibBrowser = new TextBrowser();
+			if (snmpOptions != null) snmpOptions.MibBrowser = browser;
 			var form = new Form { Text = plugin.Name, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
 			var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, WrapContents = false };
 			var editors = plugin.GetEditors().ToList();

@@ -26,7 +26,7 @@ namespace PluginHost {
 		}
 
 		/// <summary>
-		/// Shows one text box a value; returns their text after OK, null after Cancel.
+		/// Shows a text box for each value; returns their texts after OK, null after Cancel.
 		/// </summary>
 		static string[] Show(Form owner, string title, params string[] values) {
 			using (var dialog = new Form { Text = title, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink }) {
