@@ -70,7 +70,7 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 				int local;
 				using (var free = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
 					local = ((IPEndPoint)free.Client.LocalEndPoint).Port;
-				var r = TestHost.Scan("UdpPlugin", "127.0.0.1:" + silent.Port, "LocalPort=" + local, "Timeout=1");
+				var r = TestHost.Scan("UdpPlugin", "127.0.0.1:" + silent.Port, "LocalPort=" + local, "Timeout=3");
 				Assert.Equal(20, r.ErrorCode);
 				Assert.Equal(local, silent.From.Port);
 				// The timed-out request closed the shared socket, so the port binds again.
