@@ -89,9 +89,10 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 
 		[Fact]
 		public void ImapStatusCountAndTaggedNo() {
-			var peer = new MailPeer("* OK IMAP ready", null, "a1 LOGIN u p", "a1 OK in", "a2 select INBOX", "* 4 EXISTS\r\na2 OK sel",
+			var peer = new MailPeer("* OK IMAP ready", null, "a1 LOGIN \"u\" \"p \\\"w\"", "a1 OK in", "a2 select INBOX", "* 4 EXISTS\r\na2 OK sel",
 				"a3 STATUS INBOX (MESSAGES)", "* STATUS INBOX (MESSAGES 4)\r\na3 OK st", "a4 LOGOUT", "* BYE\r\na4 OK out", "", "x BAD");
-			var r = Scan(peer, "Protocol=IMAP", "Unit=Pieces");
+			var r = TestHost.ScanAs("MailPlugin", "127.0.0.1", Program.CreateAccount("u", "p \"w"),
+				"Port=" + peer.Port, "UseSSL=false", "Protocol=IMAP", "Unit=Pieces");
 			Assert.Equal(4, r.LongValue);
 			Assert.Equal("Number of incoming messages: 4", r.Details);
 			r = Scan(new MailPeer("* OK ready", null, "a1", "a1 NO wrong password"), "Protocol=IMAP");
@@ -125,6 +126,9 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 			var cert = new X509Certificate2(Convert.FromBase64String(Pfx), "");
 			Assert.Equal(50001, Scan(new MailPeer("+OK", cert, Pop3), "UseSSL=true").ErrorCode);
 			Assert.Equal(20, Scan(new MailPeer(null, null, "", null), "UseSSL=true", "Timeout=1").ErrorCode);
+			// The server closes the connection before the reply ends.
+			Assert.Equal(ResultState.Inactive, Scan(new MailPeer("* OK ready", null, "x", null), "Protocol=IMAP").State);
+			Assert.Equal(ResultState.Inactive, Scan(new MailPeer("220 hi", null, "x", null), "Protocol=SMTP").State);
 		}
 
 		// A self-signed certificate for CN=localhost with its RSA key, as a PFX with an empty password.

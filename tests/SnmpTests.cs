@@ -49,6 +49,12 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		}
 
 		[Fact]
+		public void TimeTextsGiveValues() {
+			Assert.Equal(3000, Snmp(Oid + "1.3.6.1.2.1.1.6.0", Community).LongValue);
+			Assert.Equal(5, Snmp(Oid + "1.3.6.1.2.1.1.4.0", Community).LongValue);
+		}
+
+		[Fact]
 		public void WizardPrintsEveryVarbind() {
 			var plugin = Program.FindPlugin("SnmpPlugin");
 			var options = (SNMP.SnmpOptions)plugin.LoadOptions(new KeyValueOptions(new[] { Oid + UpTime, Community }));

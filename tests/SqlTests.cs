@@ -33,6 +33,7 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		[Theory]
 		[InlineData("SELECT 42", "42")]
 		[InlineData("SELECT 'up'", "up")]
+		[InlineData("SELECT 2.5", "2.5")]
 		[InlineData("SELECT 1 WHERE false", "error 50003")]
 		[InlineData("SELECT 'at %ADDRESS%'", "at ADDRESS")]
 		public void PostgreSqlQueryGivesValue(string query, string expected) {

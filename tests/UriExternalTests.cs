@@ -118,6 +118,8 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		[InlineData("echo CPU: 2.5 load", "ValuePrefix=CPU:|Multiplier=10", 25, null, 0)]
 		[InlineData("echo CPU: 2.5 load", "Regex=CPU: ([0-9.]+)|Multiplier=10", 25, null, 0)]
 		[InlineData("echo CPU: 2.5 load", "Regex=(l[a-z]+)", 0, "load", 0)]
+		[InlineData("echo CPU: 1,5", "ValuePrefix=CPU:|Multiplier=10", 15, null, 0)]
+		[InlineData("yes | head -c 200000; echo CPU: 3", "ValuePrefix=CPU:", 3, null, 0)]
 		[InlineData("echo no digits", "ValuePrefix=no", 0, null, 31)]
 		[InlineData("echo 1", "Encoding=no-such-encoding", 0, null, 50004)]
 		public void ExtractValue(string script, string pairs, long value, string text, int error) {
@@ -138,6 +140,8 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 		public void HostMacroIsFilledAfterResolving() {
 			var r = Shell("localhost", "echo at %HOST%", "ExtractValue=true", "Regex=at (.+)");
 			Assert.Equal("localhost", r.StringValue);
+			r = Shell("::1", "echo at %IP%", "ExtractValue=true", "Regex=at (.+)");
+			Assert.Equal("::1", r.StringValue);
 		}
 
 		[Fact]

@@ -85,6 +85,17 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 			Assert.Equal(pairs, saved);
 		}
 
+		[Fact]
+		public void WizardHidesTheBrowser() {
+			var plugin = Program.FindPlugin("WmiPlugin");
+			var options = plugin.LoadOptions(new KeyValueOptions(new string[0]));
+			options.IsWizard = true;
+			using (var form = Program.CreateEditForm(plugin, options)) {
+				form.Show();
+				Assert.False(form.Controls.Find("btWmiBrowser", true)[0].Visible);
+			}
+		}
+
 		[Theory]
 		[InlineData("DriveFreeSpacePlugin", "Drives=E:", "Timeout=9")]
 		[InlineData("TemperaturePlugin", "Timeout=9", "Unit=Fahrenheit")]

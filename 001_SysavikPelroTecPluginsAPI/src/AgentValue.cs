@@ -476,9 +476,11 @@ namespace Sysavik.PelroTec.Plugins.API {
 		/// <param name="d">точка или запятая не важно</param>
 		/// <returns></returns>
 		private static bool TryParseDouble(string s, out double d) {
-			// Invariant culture is tried first, then the current culture.
-			return double.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out d)
-				|| double.TryParse(s, NumberStyles.Number, CultureInfo.CurrentCulture, out d);
+			// Invariant culture is tried first, then the current culture. No thousands separator is
+			// allowed, so "1,5" is not read as 15 but falls to the culture that has a decimal comma.
+			const NumberStyles style = NumberStyles.Number & ~NumberStyles.AllowThousands;
+			return double.TryParse(s, style, CultureInfo.InvariantCulture, out d)
+				|| double.TryParse(s, style, CultureInfo.CurrentCulture, out d);
 		}
 
 		/// <summary>

@@ -192,7 +192,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
             ReadResponseIMAP("*", stream);
             string user = account.GetFinalUser(Address);
             string pass = ScannerUtils.SecureStringToString(account.Password);
-            SendCommandIMAP("a1", "LOGIN " + user + " " + pass);
+            SendCommandIMAP("a1", "LOGIN " + QuoteIMAP(user) + " " + QuoteIMAP(pass));
             SendCommandIMAP("a2", "select INBOX");
             string response = SendCommandIMAP("a3", "STATUS INBOX (MESSAGES)");
             messageCount = GetMessageCountIMAP(response);
@@ -426,19 +426,19 @@ namespace Sysavik.PelroTec.Plugins.Mail
             var responseBuilder = new StringBuilder();
 
             string line;
-            int numResponse;
+            int numResponse = 0;
             // Multiline SMTP replies use "250-" on continuation lines. Only a line with a
             // three-digit code of at least 100 followed by a space ends the reply, so short or
-            // malformed lines keep the loop reading.
+            // malformed lines keep the loop reading; end of stream ends it with no code.
             do
             {
                 line = ReadLineASCI(stream);
                 responseBuilder.Append(line);
                 responseBuilder.Append('\n');
-            } while (line.Length <= 3 ||
+            } while (line.Length > 0 && (line.Length <= 3 ||
                      line[3] != ' ' ||
                      !Int32.TryParse(line.Substring(0, 3), out numResponse) ||
-                     numResponse < 100);
+                     numResponse < 100));
 
             string response = responseBuilder.ToString();
             
@@ -468,14 +468,22 @@ namespace Sysavik.PelroTec.Plugins.Mail
                 line = ReadLineASCI(stream);
                 responseBuilder.Append(line);
                 responseBuilder.Append('\n');
-            } while (!line.StartsWith(prefix + ' '));
+            } while (line.Length > 0 && !line.StartsWith(prefix + ' '));
 
             string response = responseBuilder.ToString();
-            // A tagged NO or BAD throws, so a failed LOGIN stops the dialogue.
+            // A tagged NO or BAD, or end of stream, throws, so a failed LOGIN stops the dialogue.
             if (line.StartsWith(prefix + " OK "))
                 return response;
 
             throw new ApplicationException("IMAP server did not respond with OK response. The response was:\n" + response);
+        }
+
+        /// <summary>
+        /// An IMAP quoted string, so a space or quote in the value stays one argument.
+        /// </summary>
+        private static string QuoteIMAP(string s)
+        {
+            return "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
         private string ReadLineASCI(Stream stream)

@@ -18,6 +18,7 @@ namespace Sysavik.PelroTec.Plugins.Web {
 			// The handler is attached only after Measure is set. Loading options therefore does
 			// not reset the unit and multiplier already shown in the value editor.
 			edMeasure.SelectedIndexChanged += new EventHandler(edMeasure_SelectedIndexChanged);
+			UpdateState();
 		}
 
 		public void Apply(ScannerOptions options) {

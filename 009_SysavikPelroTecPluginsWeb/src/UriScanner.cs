@@ -161,6 +161,9 @@ namespace Sysavik.PelroTec.Plugins.Web {
 				} catch (WebException e) {
 					int code = GetWebExceptionStatusErrorCode(e.Status);
 					OnError(code, e);
+					// An error status carries its response, which holds the connection until closed.
+					if (e.Response != null)
+						e.Response.Close();
 				} catch (NotSupportedException e) {
 					OnError(UnsupportedProtocolError, e);
 				} catch (System.Security.SecurityException e) {

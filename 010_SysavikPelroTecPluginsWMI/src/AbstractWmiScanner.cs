@@ -98,12 +98,16 @@ namespace Sysavik.PelroTec.Plugins.WMI
                     )
                 {
                     var props = new List<PropertyData>();
-                    // Properties of every returned object are collected into one flat list before
-                    // each object is disposed.
+                    var objects = new List<ManagementBaseObject>();
+                    // Properties of every returned object are collected into one flat list; the
+                    // objects are disposed only after their values have been read.
                     foreach (var obj in objectSearcher.Get())
-                        using (obj)
-                            foreach (var prop in obj.Properties)
-                                props.Add(prop);
+                    {
+                        objects.Add(obj);
+                        foreach (var prop in obj.Properties)
+                            props.Add(prop);
+                    }
+                    try
                     {
                         var details = GetDetails(props);
                         // In wizard mode only the details are reported, with value 0, and no
@@ -124,6 +128,11 @@ namespace Sysavik.PelroTec.Plugins.WMI
                         }
  
                         ProcessValues(values, details);
+                    }
+                    finally
+                    {
+                        foreach (var obj in objects)
+                            obj.Dispose();
                     }
                 }
             }

@@ -29,8 +29,8 @@ namespace Sysavik.PelroTec.Plugins.WMI
             edInactiveMax.Maximum = long.MaxValue;
             edInactiveMax.Value = wmiOptions.InactiveMaxValue;
 
-            // In wizard mode only the namespace and query stay visible, both read-only, and the
-            // control shrinks to end just below the query box.
+            // In wizard mode only the namespace and query stay visible, both read-only with no
+            // browse button, and the control shrinks to end just below the query box.
             if (options.IsWizard)
             {
                 cbInactive.Visible = false;
@@ -39,6 +39,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
                 lbInactiveMax.Visible = false;
                 edQuery.Enabled = false;
                 edNamespace.Enabled = false;
+                btWmiBrowser.Visible = false;
                 Height = edQuery.Bottom + edNamespace.Top;
             }
 

@@ -53,7 +53,7 @@ namespace Sysavik.PelroTec.Plugins.Files
             this.lbMask.Name = "lbMask";
             this.lbMask.Size = new System.Drawing.Size(36, 13);
             this.lbMask.TabIndex = 4;
-            this.lbMask.Text = "&Mask:";
+            this.lbMask.Text = "M&ask:";
             // 
             // lbMeasure
             // 

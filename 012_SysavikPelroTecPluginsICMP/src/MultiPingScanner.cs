@@ -148,8 +148,8 @@ namespace Sysavik.PelroTec.Plugins.ICMP
             MultiPingOptions options = (MultiPingOptions)Options;
             int responseCount = options.ResponseCount;
             responseCount = Math.Max(1, responseCount);
-            // At least 1 and no more than the configured RequestCount.
-            responseCount = Math.Min(options.RequestCount, responseCount);
+            // At least 1 and no more than the requests sent (RequestCount clamped to 1..10).
+            responseCount = Math.Min(scanResults.Length, responseCount);
 
             for (int i = 0; i < scanResults.Length; i++)
             {

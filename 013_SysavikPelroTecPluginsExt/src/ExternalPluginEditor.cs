@@ -83,7 +83,7 @@ namespace Sysavik.PelroTec.Plugins.Ext
                 d.Multiselect = false;
                 d.Title = "Choose File";
                 d.RestoreDirectory = true;
-                d.DefaultExt = "*.exe";
+                d.DefaultExt = "exe";
 
                 if (!string.IsNullOrEmpty(file))
                 {

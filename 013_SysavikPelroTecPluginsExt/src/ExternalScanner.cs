@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Sysavik.PelroTec.Plugins.API;
 
 namespace Sysavik.PelroTec.Plugins.Ext
@@ -74,8 +75,12 @@ namespace Sysavik.PelroTec.Plugins.Ext
             {
                 string file = ExternalPluginUtils.ExpandEnvironmentVariables(options.File);
                 // Macros are replaced before environment expansion. Otherwise an environment
-                // variable named HOST or IP would overwrite the macro.
-                string args = ScannerUtils.ReplaceMacros(options.Arguments, Address);
+                // variable named HOST or IP would overwrite the macro. %IP% takes the address
+                // resolved for this scan.
+                string args = options.Arguments;
+                if (state != null)
+                    args = args.Replace(MACROS_IP, state.ToString());
+                args = ScannerUtils.ReplaceMacros(args, Address);
                 args = ExternalPluginUtils.ExpandEnvironmentVariables(args);
 
                 using (Process p = new Process())
@@ -102,6 +107,14 @@ namespace Sysavik.PelroTec.Plugins.Ext
                     Stopwatch stopwatch = new Stopwatch();
                     stopwatch.Start();
                     p.Start();
+                    // Both pipes are read while the program runs, so output larger than a pipe's
+                    // buffer cannot block it.
+                    Task<string> output = null, error = null;
+                    if (options.ExtractValue)
+                    {
+                        output = p.StandardOutput.ReadToEndAsync();
+                        error = p.StandardError.ReadToEndAsync();
+                    }
 
                     // The timeout is in milliseconds, so TimeoutSec 30 gives 30000. The measured
                     // duration includes process startup.
@@ -128,11 +141,11 @@ namespace Sysavik.PelroTec.Plugins.Ext
                     string details;
                     if (options.ExtractValue)
                     {
-                        content = p.StandardOutput.ReadToEnd().Trim();
+                        content = output.Result.Trim();
                         details = content;
                         // Standard error is appended to the details after a newline, and only when
                         // it is not empty.
-                        string errorString = p.StandardError.ReadToEnd().Trim();
+                        string errorString = error.Result.Trim();
                         if (!string.IsNullOrEmpty(errorString))
                         {
                             if (!string.IsNullOrEmpty(details))

@@ -82,12 +82,22 @@ namespace Sysavik.PelroTec.Plugins.UDP
                 try {
                     EndPoint endPoint = new IPEndPoint(ip, remotePort);
                     // Any datagram on this socket completes the request; the sender address is not
-                    // compared with ip.
+                    // compared with ip. With checkRemotePort, one from another port is passed over
+                    // and the receive is posted again.
                     int len = socket.EndReceiveFrom(res, ref endPoint);
                     var remote = (IPEndPoint)endPoint;
+                    if (checkRemotePort && remote.Port != remotePort) {
+                        endPoint = new IPEndPoint(ip, remotePort);
+                        socket.BeginReceiveFrom(recvBuffer, 0, recvBuffer.Length, SocketFlags.None, ref endPoint, RecvCallback, null);
+                        return;
+                    }
                     Close();
                     callback(recvBuffer, len, remote.Port, null);
                 } catch (Exception ex) {
+                    // A Cancel that ran after the check above has already ended the request.
+                    if (socket == null) {
+                        return;
+                    }
                     Close();
                     callback(null, 0, 0, ex);
                 }

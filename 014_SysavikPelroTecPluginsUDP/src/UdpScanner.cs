@@ -122,14 +122,20 @@ namespace Sysavik.PelroTec.Plugins.UDP
 
         public override void Tick()
         {
+            UdpPacket timedOut = null;
             lock (locker) {
                 // A TimeoutSec of 5 gives a limit of 5000 ms.
                 if (packet != null && stopwatch != null && stopwatch.ElapsedMilliseconds > Options.TimeoutSec * 1000) {
                     stopwatch = null;
-                    packet.Cancel();
+                    timedOut = packet;
                     packet = null;
                     base.OnError(20, "");
                 }
+            }
+            // Cancelled outside locker: a shared socket's receive callback holds the socket table's
+            // lock while it waits for locker, and Cancel takes that table lock.
+            if (timedOut != null) {
+                timedOut.Cancel();
             }
         }
     }

@@ -16,13 +16,13 @@ namespace Sysavik.PelroTec.Plugins.SQL
 			reg = reg.OpenSubKey("Software");
 			if (reg == null)
 				return;
-			reg = reg.OpenSubKey("ODBC");
+			using (var parent = reg) reg = parent.OpenSubKey("ODBC");
 			if (reg == null)
 				return;
-			reg = reg.OpenSubKey("ODBC.INI");
+			using (var parent = reg) reg = parent.OpenSubKey("ODBC.INI");
 			if (reg == null)
 				return;
-			reg = reg.OpenSubKey("ODBC Data Sources");
+			using (var parent = reg) reg = parent.OpenSubKey("ODBC Data Sources");
 			if (reg != null)
 			{
 				foreach (string s in reg.GetValueNames())

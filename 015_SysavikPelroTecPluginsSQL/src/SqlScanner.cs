@@ -79,8 +79,11 @@ namespace Sysavik.PelroTec.Plugins.SQL
                             {
                                 // Integer-convertible values are reported as numbers; anything
                                 // Convert.ToInt64 rejects (non-numeric text, out-of-range values)
-                                // is reported as its string form instead.
+                                // or would round (a fraction) is reported as its string form
+                                // instead.
                                 var convertedValue = Convert.ToInt64(result);
+                                if ((result is double || result is float || result is decimal) && Convert.ToDecimal(result) != convertedValue)
+                                    throw new InvalidCastException();
                                 OnSucceeded(convertedValue, "");
                                 return;
                             }

@@ -100,8 +100,8 @@ namespace WakeOnLan {
 				ip = IPAddress.Any;
 				return false;
 			}
-			// Prefers the first IPv4 result, since a UdpClient created without a family is IPv4;
-			// otherwise the first address of any family is used.
+			// Prefers the first IPv4 result; otherwise the first address of any family is used, and
+			// Send opens a UdpClient of that family.
 			foreach (IPAddress nip in ips) {
 				if (nip.AddressFamily == AddressFamily.InterNetwork) {
 					ip = nip;
@@ -139,7 +139,7 @@ namespace WakeOnLan {
 
 		static void Send(byte[] mac, IPAddress ip, int port) {
 			byte[] bytes = GetBuffer(mac);
-			using (UdpClient client = new UdpClient()) {
+			using (UdpClient client = new UdpClient(ip.AddressFamily)) {
 				client.Send(bytes, bytes.Length, new IPEndPoint(ip, port));
 			}
 			Console.Out.WriteLine("Wake On Lan packet sent successfully.");

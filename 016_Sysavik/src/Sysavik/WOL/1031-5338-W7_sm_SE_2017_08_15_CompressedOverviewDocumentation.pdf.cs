@@ -136,9 +136,12 @@ namespace Sysavik.WOL {
 
         private static void Send(byte[] mac, System.Net.IPAddress ip, int port) {
             byte[] payload = GetBuffer(mac);
-            using (System.Net.Sockets.UdpClient dst = new System.Net.Sockets.UdpClient()) {
+            using (System.Net.Sockets.UdpClient dst = new System.Net.Sockets.UdpClient(ip.AddressFamily)) {
                 dst.EnableBroadcast = true;
-                dst.DontFragment = true;
+                // The IPv4 header flag; an IPv6 socket has no such option.
+                if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) {
+                    dst.DontFragment = true;
+                }
                 dst.Send(payload, payload.Length, new System.Net.IPEndPoint(ip, port));
                 // The pause gives the datagram time to leave before the socket is closed.
                 System.Threading.Thread.Sleep(300);

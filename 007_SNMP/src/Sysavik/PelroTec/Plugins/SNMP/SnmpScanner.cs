@@ -286,13 +286,16 @@ namespace Sysavik.PelroTec.Plugins.SNMP
                             long value;
                             if (TryGetValue(snmpVarBind.GetData(), out value))
                             {
-                                // minValue holds the value of the first numeric varbind and is
-                                // never updated again. It is reported as the result value on
-                                // success.
+                                // minValue holds the smallest numeric varbind. It is reported as
+                                // the result value on success.
                                 if (!foundInactive && !foundActive)
                                 {
                                     // Initialize the value in the first time
                                     minValue = value;
+                                }
+                                else
+                                {
+                                    minValue = Math.Min(minValue, value);
                                 }
 
                                 // Check where it is a inactive value (if needed)
@@ -495,10 +498,9 @@ namespace Sysavik.PelroTec.Plugins.SNMP
                         timeText.EndsWith(" hour(s)") ||
                         timeText.EndsWith(" day(s)"))
                     {
-                        // This cuts the last two characters whatever the suffix was. "12 ms"
-                        // becomes "12 ", which parses, but "5 sec" becomes "5 s", which does not.
-                        // The invariant culture is tried before the current one.
-                        timeText = timeText.Substring(0, length - 2);
+                        // The unit is cut at its space, so "12 ms" becomes "12" and "5 sec"
+                        // becomes "5". The invariant culture is tried before the current one.
+                        timeText = timeText.Substring(0, timeText.LastIndexOf(' '));
                         double number;
                         if (Double.TryParse(timeText,
                                 NumberStyles.Number,
@@ -516,9 +518,8 @@ namespace Sysavik.PelroTec.Plugins.SNMP
                     else if (timeText.EndsWith(" sec(s)") ||
                              timeText.EndsWith(" second(s)"))
                     {
-                        // "3 sec(s)" is cut to "3 sec", which NumberStyles.Number rejects, so
-                        // these suffixes return false as the code stands.
-                        timeText = timeText.Substring(0, length - 2);
+                        // "3 sec(s)" is cut at the unit's space to "3".
+                        timeText = timeText.Substring(0, timeText.LastIndexOf(' '));
                         double number;
                         if (Double.TryParse(timeText,
                                 NumberStyles.Number,
