@@ -11,13 +11,13 @@ namespace CalvaVel {
 				Console.OutputEncoding = Encoding.UTF8;
 				var cmd = Console.ReadLine();
 				var phoneNumber = Console.ReadLine();
-				var numLines = Console.ReadLine();
+				var lineCountText = Console.ReadLine();
 				// The third line is the message line count; a non-number throws and exits with
 				// code 1.
-				var numLinesN = int.Parse(numLines);
+				var lineCount = int.Parse(lineCountText);
 				var msg = new StringBuilder();
 				int i;
-				for (i = 0; i < numLinesN; i++) {
+				for (i = 0; i < lineCount; i++) {
 					var line = Console.ReadLine();
 					// Input may end early; the message keeps only the lines read.
 					if (line == null)
@@ -56,10 +56,10 @@ namespace CalvaVel {
 
 		static void PrintOutUsers(Skype skype) {
 			var sb = new StringBuilder();
-			foreach (User u in skype.Friends) {
+			foreach (User user in skype.Friends) {
 				// Each contact takes two output lines: handle, then full name.
-				sb.AppendLine(u.Handle);
-				sb.AppendLine(u.FullName);
+				sb.AppendLine(user.Handle);
+				sb.AppendLine(user.FullName);
 			}
 			Console.Write(sb.ToString());
 		}

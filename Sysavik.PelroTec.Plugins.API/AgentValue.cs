@@ -245,10 +245,10 @@ namespace Sysavik.PelroTec.Plugins.API {
 				protoidx += 3;
 				if (protoidx >= address.Length)
 					return "";
-				int dashidx = address.IndexOfAny(new[] {'\\', '/'}, protoidx);
+				int slashidx = address.IndexOfAny(new[] {'\\', '/'}, protoidx);
 				// cannot contain "\" return "about:blank"
-				if (dashidx >= 0)
-					address = address.Substring(protoidx, dashidx - protoidx);
+				if (slashidx >= 0)
+					address = address.Substring(protoidx, slashidx - protoidx);
 				else
 					address = address.Substring(protoidx);
 			}
@@ -294,10 +294,10 @@ namespace Sysavik.PelroTec.Plugins.API {
 					// неопределённый порт
 					return defaultPort;
 				}
-				int dashidx = address.IndexOfAny(new[] {'\\', '/'}, protoidx);
+				int slashidx = address.IndexOfAny(new[] {'\\', '/'}, protoidx);
 				// cannot contain "\" return "about:blank"
-				if (dashidx >= 0)
-					address = address.Substring(protoidx, dashidx - protoidx);
+				if (slashidx >= 0)
+					address = address.Substring(protoidx, slashidx - protoidx);
 				else
 					address = address.Substring(protoidx);
 			}
@@ -499,9 +499,9 @@ namespace Sysavik.PelroTec.Plugins.API {
 					string host = GetHostFromAddress(address); // IPv6 whitout []
 					// %IP% is filled only from the cache or an IPv4 literal. No lookup is made, so
 					// an unresolved host leaves it in place.
-					var a = DnsCache.GetIPAddresses(host);
-					if (a != null && a.Length > 0)
-						s = s.Replace("%IP%", a[0].ToString());
+					var addresses = DnsCache.GetIPAddresses(host);
+					if (addresses != null && addresses.Length > 0)
+						s = s.Replace("%IP%", addresses[0].ToString());
 				}
 				if (s.Contains("%HOST%")) {
 					string host = GetHostFromAddress(address);

@@ -38,8 +38,8 @@ namespace Sysavik.PelroTec.Plugins.API {
 				var mapping = new IdnMapping();
 				// The lookup uses the IDN ASCII name, but the cache key is the original address,
 				// so pass that same string to EndGetHostAddresses.
-				string str = mapping.GetAscii(address);
-				return Dns.BeginGetHostAddresses(str, callback, userObj);
+				string asciiName = mapping.GetAscii(address);
+				return Dns.BeginGetHostAddresses(asciiName, callback, userObj);
 			} catch(Exception) {
 				Unregister(address);
 				throw;

@@ -92,9 +92,8 @@ namespace Sysavik.PelroTec.Plugins.API {
 		/// </summary>
 		public static int GetSocketErrorCode(SocketError socketError) {
             if (socketError == SocketError.TimedOut) return TimeoutError;
-            // SocketError.Success is 0; it is mapped to UnknownError because an error result is
-            // being built.
-            if (socketError == SocketError.SocketError || socketError == 0) return UnknownError;
+            // SocketError.Success is mapped to UnknownError because an error result is being built.
+            if (socketError == SocketError.SocketError || socketError == SocketError.Success) return UnknownError;
             if (socketError == SocketError.OperationAborted || socketError == SocketError.IOPending) {
                 return (int) socketError + 12000;
             }
@@ -107,7 +106,7 @@ namespace Sysavik.PelroTec.Plugins.API {
         /// </summary>
         public static int GetIPStatusErrorCode(IPStatus ipStatus) {
             if (ipStatus == IPStatus.TimedOut) return TimeoutError;
-            if (ipStatus == IPStatus.Unknown || ipStatus == 0) return UnknownError;
+            if (ipStatus == IPStatus.Unknown || ipStatus == IPStatus.Success) return UnknownError;
             return (int) ipStatus;
         }
 
@@ -117,7 +116,7 @@ namespace Sysavik.PelroTec.Plugins.API {
         /// </summary>
         public static int GetWebExceptionStatusErrorCode(WebExceptionStatus webExceptionStatus) {
             if (webExceptionStatus == WebExceptionStatus.Timeout) return TimeoutError;
-            if (webExceptionStatus == 0) return UnknownError;
+            if (webExceptionStatus == WebExceptionStatus.Success) return UnknownError;
             return (int) webExceptionStatus + 10000;
         }
     }

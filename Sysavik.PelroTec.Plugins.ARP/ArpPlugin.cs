@@ -16,19 +16,19 @@ namespace Sysavik.PelroTec.Plugins.ARP
 
     public override ScannerOptions LoadOptions(IOptionsLoader loader)
     {
-      return (ResponseTimeOptions)(new ResponseTimeOptions(loader));
+      return new ResponseTimeOptions(loader);
     }
 
     public override Scanner CreateScanner(string address, Account account, ScannerOptions options, ScanCompletedCallback callback, object userObject)
     {
       // The cast only succeeds when the options came from LoadOptions above, which always returns
       // ResponseTimeOptions.
-      return (Scanner)new ArpScanner(address, (ResponseTimeOptions)options, callback, userObject);
+      return new ArpScanner(address, (ResponseTimeOptions)options, callback, userObject);
     }
 
     public override IEnumerable<IPluginEditor> GetEditors()
     {
-      yield return (IPluginEditor)new GeneralPluginEditor();
+      yield return new GeneralPluginEditor();
     }
   }
 }

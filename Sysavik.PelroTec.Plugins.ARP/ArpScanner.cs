@@ -15,7 +15,7 @@ namespace Sysavik.PelroTec.Plugins.ARP
     public static extern int SendARP(int DestIP, int SrcIP, byte[] pMacAddr, ref uint PhyAddrLen);
 
     public ArpScanner(string address, ResponseTimeOptions options, ScanCompletedCallback callback, object userObject)
-      : base(address, (ScannerOptions)options, callback, userObject)
+      : base(address, options, callback, userObject)
     {
     }
 
@@ -23,15 +23,15 @@ namespace Sysavik.PelroTec.Plugins.ARP
     {
       try
       {
-        ThreadPool.QueueUserWorkItem(new WaitCallback(this.BeginPing), (object)ipAddresses);
+        ThreadPool.QueueUserWorkItem(this.QueryMacAddress, ipAddresses);
       }
       catch (Exception ex)
       {
-        this.OnError(0, ex);
+        this.OnError(UnknownError, ex);
       }
     }
 
-    private void BeginPing(object obj)
+    private void QueryMacAddress(object obj)
     {
       try
       {
@@ -42,37 +42,37 @@ namespace Sysavik.PelroTec.Plugins.ARP
           {
             // SendARP reads the buffer size in and writes the returned hardware address length
             // back; six bytes fit an Ethernet address.
-            uint PhyAddrLen = 6;
+            uint macAddressLength = 6;
             Stopwatch stopwatch = new Stopwatch();
             stopwatch.Start();
-            var MacAddr = new byte[6];
+            var macAddress = new byte[6];
             // GetAddressBytes returns network order; reading them with BitConverter keeps that
             // byte layout in the int SendARP expects.
-            var Ip = BitConverter.ToInt32(ipAddress.GetAddressBytes(), 0);
+            var destIp = BitConverter.ToInt32(ipAddress.GetAddressBytes(), 0);
             // A zero source address lets the system choose the sending interface; only a zero
             // return counts as a reply.
-            var reply = SendARP(Ip, 0, MacAddr, ref PhyAddrLen) == 0;
+            var reply = SendARP(destIp, 0, macAddress, ref macAddressLength) == 0;
             stopwatch.Stop();
             long elapsedMilliseconds = stopwatch.ElapsedMilliseconds;
             if (reply)
             {
-              string mac = BitConverter.ToString(MacAddr);
+              string mac = BitConverter.ToString(macAddress);
               this.OnSucceeded(elapsedMilliseconds, "MAC: " + mac);
             }
             else
             {
-              this.OnError(20, "");
+              this.OnError(TimeoutError, "");
             }
             // Only the first IPv4 address is tried; later addresses are ignored.
             return;
           }
         }
         // Reached only when no resolved address is IPv4.
-        this.OnError(50001, "");
+        this.OnError(IPV4AddressNotFoundError, "");
       }
       catch (Exception ex)
       {
-        this.OnError(0, ex);
+        this.OnError(UnknownError, ex);
       }
     }
   }

@@ -17,7 +17,7 @@ namespace Sysavik.PelroTec.Plugins.Dns
 		/// The options are cast to ResponseTimeOptions, so this plugin only works with options
 		/// produced by LoadOptions.
 		/// </summary>
-		public override Scanner CreateScanner(string address, API.Account account, ScannerOptions options, ScanCompletedCallback callback, object userObject)
+		public override Scanner CreateScanner(string address, Account account, ScannerOptions options, ScanCompletedCallback callback, object userObject)
 		{
 			return new DnsScanner(address, (ResponseTimeOptions)options, callback, userObject);
 		}

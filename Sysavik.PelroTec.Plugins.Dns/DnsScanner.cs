@@ -29,13 +29,13 @@ namespace Sysavik.PelroTec.Plugins.Dns
 		{
 			if (string.IsNullOrEmpty(Address))
 			{
-				OnError(21, "");
+				OnError(EmptyAddressError, "");
 				return;
 			}
 
 			if (string.IsNullOrEmpty(Host))
 			{
-				OnError(22, "");
+				OnError(InvalidAddressError, "");
 				return;
 			}
 
@@ -62,12 +62,12 @@ namespace Sysavik.PelroTec.Plugins.Dns
 				}
 				catch (SocketException ex)
 				{
-					int nErrCode = GetSocketErrorCode(ex.SocketErrorCode);
-					OnError(nErrCode, ex);
+					int errorCode = GetSocketErrorCode(ex.SocketErrorCode);
+					OnError(errorCode, ex);
 				}
 				catch (Exception ex)
 				{
-					OnError(22, ex);
+					OnError(InvalidAddressError, ex);
 				}
 			}
 		}
@@ -138,12 +138,12 @@ namespace Sysavik.PelroTec.Plugins.Dns
 				}
 				catch (SocketException ex)
 				{
-					int nErrCode = GetSocketErrorCode(ex.SocketErrorCode);
-					OnError(nErrCode, ex);
+					int errorCode = GetSocketErrorCode(ex.SocketErrorCode);
+					OnError(errorCode, ex);
 				}
 				catch (Exception ex)
 				{
-					OnError(22, ex);
+					OnError(InvalidAddressError, ex);
 				}
 				stopwatch = null;
 			}
@@ -171,12 +171,12 @@ namespace Sysavik.PelroTec.Plugins.Dns
 				}
 				catch (SocketException ex)
 				{
-					int nErrCode = GetSocketErrorCode(ex.SocketErrorCode);
-					OnError(nErrCode, ex);
+					int errorCode = GetSocketErrorCode(ex.SocketErrorCode);
+					OnError(errorCode, ex);
 				}
 				catch (Exception ex)
 				{
-					OnError(22, ex);
+					OnError(InvalidAddressError, ex);
 				}
 				stopwatch = null;
 			}
@@ -189,7 +189,7 @@ namespace Sysavik.PelroTec.Plugins.Dns
 				// TimeoutSec is in seconds; a value of 5 gives a limit of 5000 ms.
 				if (stopwatch != null && stopwatch.ElapsedMilliseconds > Options.TimeoutSec * 1000)
 				{
-					OnError(20, "");
+					OnError(TimeoutError, "");
 					stopwatch = null;
 				}
 			}

@@ -24,28 +24,28 @@ namespace Sysavik.PelroTec.Plugins.Ext
 
         public void Init(ScannerOptions options)
         {
-            ExternalOptions o = (ExternalOptions) options;
-            edFile.Text = o.File;
-            edArguments.Text = o.Arguments;
+            ExternalOptions opt = (ExternalOptions) options;
+            edFile.Text = opt.File;
+            edArguments.Text = opt.Arguments;
 
-            cbInactiveByExitCode.Checked = o.InactiveByExitCode;
+            cbInactiveByExitCode.Checked = opt.InactiveByExitCode;
             // A NumericUpDown starts with a range of 0..100, and setting Value outside the range
             // throws ArgumentOutOfRangeException. The range is therefore widened before Value is
             // set, so negative or large exit codes can load.
             edInactiveMinExitCode.Minimum = int.MinValue;
             edInactiveMinExitCode.Maximum = int.MaxValue;
-            edInactiveMinExitCode.Value = o.InactiveMinExitCode;
+            edInactiveMinExitCode.Value = opt.InactiveMinExitCode;
             edInactiveMaxExitCode.Minimum = int.MinValue;
             edInactiveMaxExitCode.Maximum = int.MaxValue;
-            edInactiveMaxExitCode.Value = o.InactiveMaxExitCode;
+            edInactiveMaxExitCode.Value = opt.InactiveMaxExitCode;
 
-            if (o.ExtractValue)
+            if (opt.ExtractValue)
                 edMeasure.SelectedIndex = 1;
             else
                 edMeasure.SelectedIndex = 0;
 
-            edValuePrefix.Text = o.ValuePrefix;
-            edEncoding.Text = o.Encoding;
+            edValuePrefix.Text = opt.ValuePrefix;
+            edEncoding.Text = opt.Encoding;
 
             // The handler is attached only after SelectedIndex is set from the options. Otherwise
             // loading would reset the ValuePluginEditor's unit and multiplier.
@@ -55,17 +55,17 @@ namespace Sysavik.PelroTec.Plugins.Ext
 
         public void Apply(ScannerOptions options)
         {
-            ExternalOptions o = (ExternalOptions) options;
-            o.File = edFile.Text.Trim();
-            o.Arguments = edArguments.Text.Trim();
+            ExternalOptions opt = (ExternalOptions) options;
+            opt.File = edFile.Text.Trim();
+            opt.Arguments = edArguments.Text.Trim();
 
-            o.InactiveByExitCode = cbInactiveByExitCode.Checked;
-            o.InactiveMinExitCode = (int) edInactiveMinExitCode.Value;
-            o.InactiveMaxExitCode = (int) edInactiveMaxExitCode.Value;
+            opt.InactiveByExitCode = cbInactiveByExitCode.Checked;
+            opt.InactiveMinExitCode = (int) edInactiveMinExitCode.Value;
+            opt.InactiveMaxExitCode = (int) edInactiveMaxExitCode.Value;
             // Index 0 is "Execution duration" and index 1 is "Value from console text".
-            o.ExtractValue = edMeasure.SelectedIndex == 1;
-            o.ValuePrefix = edValuePrefix.Text.Trim();
-            o.Encoding = edEncoding.Text.Trim();
+            opt.ExtractValue = edMeasure.SelectedIndex == 1;
+            opt.ValuePrefix = edValuePrefix.Text.Trim();
+            opt.Encoding = edEncoding.Text.Trim();
         }
 
         #endregion

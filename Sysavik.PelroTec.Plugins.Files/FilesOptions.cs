@@ -14,13 +14,13 @@ namespace Sysavik.PelroTec.Plugins.Files
     {
       // Any stored value other than "size" or "speed", including a missing key, loads as a file
       // count measured in units.
-      String sm = loader.GetStringDef("Measure", "");
-      if (sm == "size")
+      String measureName = loader.GetStringDef("Measure", "");
+      if (measureName == "size")
       {
         Measure = FilesMeasureType.TotalSize;
         Unit = API.MeasurementUnit.MBytes;
       }
-      else if (sm == "speed")
+      else if (measureName == "speed")
       {
         Measure = FilesMeasureType.ReadSpeed;
         Unit = API.MeasurementUnit.MBytesPerSec;

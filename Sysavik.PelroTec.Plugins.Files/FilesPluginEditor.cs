@@ -23,7 +23,7 @@ namespace Sysavik.PelroTec.Plugins.Files
       // box.
       edNotOlder.Value = days> 0? days: 1;
       //Update state of controls
-      cbNotOlder.CheckedChanged+=new EventHandler(CbNotOlder_CheckedChanged);
+      cbNotOlder.CheckedChanged+=new EventHandler(cbNotOlder_CheckedChanged);
       UpdateState();
     }
   
@@ -68,7 +68,7 @@ namespace Sysavik.PelroTec.Plugins.Files
       lbDays.Enabled = cbNotOlder.Checked;
     }
 
-    private void CbNotOlder_CheckedChanged(object sender, EventArgs e)
+    private void cbNotOlder_CheckedChanged(object sender, EventArgs e)
     {
       UpdateState();
       if (edNotOlder.Enabled && edNotOlder.CanFocus)

@@ -41,7 +41,7 @@ namespace Sysavik.PelroTec.Plugins.Files
     {
       try
       {
-        ThreadPool.QueueUserWorkItem(BeginScan);
+        ThreadPool.QueueUserWorkItem(RunScan);
       }
       catch (Exception ex)
       {
@@ -49,7 +49,7 @@ namespace Sysavik.PelroTec.Plugins.Files
       }
     }
     
-    private void BeginScan(object threadObject)
+    private void RunScan(object threadObject)
     {
       try
       {
@@ -90,16 +90,16 @@ namespace Sysavik.PelroTec.Plugins.Files
               // Adding 1 avoids dividing by zero on reads under a millisecond. Example: 10485760
               // bytes in 499 ms gives 500 ms and 20971520 bytes per second.
               long ms = stopwatch.ElapsedMilliseconds + 1;
-              long bs = ( size *1000) / ms; // Bytes per second
+              long bytesPerSecond = ( size *1000) / ms;
               // Past the limit, the speed still counts as a result, computed from what was read
               // before reading stopped.
               if (ms <= options.TimeoutSec * 1000)
               {
-                    OnSucceeded(bs, String.Format("{0} bytes read from {1} files in {2} ms.", size, count, ms));
+                    OnSucceeded(bytesPerSecond, String.Format("{0} bytes read from {1} files in {2} ms.", size, count, ms));
               }
               else
               {
-                    OnSucceeded(bs, String.Format("{0} bytes read from {1} files until timeout.", size, count));
+                    OnSucceeded(bytesPerSecond, String.Format("{0} bytes read from {1} files until timeout.", size, count));
               }
             }
             else if (IsTimeOut())

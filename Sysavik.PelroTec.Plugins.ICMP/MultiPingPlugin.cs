@@ -33,7 +33,7 @@ namespace Sysavik.PelroTec.Plugins.ICMP
         }
     }
 
-    public class MultiPingPlugin : PelroTec.Plugins.API.Plugin
+    public class MultiPingPlugin : Plugin
     {
         public override string Name
         {

@@ -20,22 +20,22 @@ namespace Sysavik.PelroTec.Plugins.ICMP
         /// </summary>
         public void Init(ScannerOptions options)
         {
-            MultiPingOptions o = (MultiPingOptions)options;
-            edTimeout.Value = o.TimeoutSec;
-            edCount.Value = o.RequestCount;
-            edResponse.Value = o.ResponseCount;
-            edDelay.Value = o.RequestDelayMs;
+            MultiPingOptions opt = (MultiPingOptions)options;
+            edTimeout.Value = opt.TimeoutSec;
+            edCount.Value = opt.RequestCount;
+            edResponse.Value = opt.ResponseCount;
+            edDelay.Value = opt.RequestDelayMs;
 
             UpdateState();
         }
 
         public void Apply(ScannerOptions options)
         {
-            MultiPingOptions o = (MultiPingOptions)options;
-            o.TimeoutSec = (int)edTimeout.Value;
-            o.RequestCount = (int)edCount.Value;
-            o.ResponseCount = (int)edResponse.Value;
-            o.RequestDelayMs = (int)edDelay.Value;
+            MultiPingOptions opt = (MultiPingOptions)options;
+            opt.TimeoutSec = (int)edTimeout.Value;
+            opt.RequestCount = (int)edCount.Value;
+            opt.ResponseCount = (int)edResponse.Value;
+            opt.RequestDelayMs = (int)edDelay.Value;
         }
 
         private void edCount_ValueChanged(object sender, EventArgs e)

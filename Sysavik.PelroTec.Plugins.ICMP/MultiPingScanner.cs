@@ -99,7 +99,7 @@ namespace Sysavik.PelroTec.Plugins.ICMP
                         }
                         else
                         {
-                            scanResults[i] = ScanResult.Error(0, "");
+                            scanResults[i] = ScanResult.Error(UnknownError, "");
                         }
                     }
                     catch (Exception ex)
@@ -179,8 +179,7 @@ namespace Sysavik.PelroTec.Plugins.ICMP
             if (count >= responseCount)
             {
                 // Integer mean, truncated: replies of 10 and 11 ms report 10.
-                totalTime = totalTime / count;
-                OnSucceeded(totalTime, details);
+                OnSucceeded(totalTime / count, details);
             }
             else if (firstError != null)
             {
@@ -189,27 +188,26 @@ namespace Sysavik.PelroTec.Plugins.ICMP
             }
             else
             {
-                OnError(0, details);
+                OnError(UnknownError, details);
             }
         }
 
         /// <summary>
         /// Ping.Send wraps socket failures in a PingException, so the inner chain is searched for
-        /// the first SocketException; 0 when none is found.
+        /// the first SocketException; UnknownError when none is found.
         /// </summary>
         int GetErrorCode(Exception ex)
         {
             while (ex != null)
             {
-                SocketException soex = ex is SocketException ? (SocketException)ex : null;
-                if (soex != null)
+                SocketException socketException = ex as SocketException;
+                if (socketException != null)
                 {
-                    int code = Scanner.GetSocketErrorCode(soex.SocketErrorCode);
-                    return code;
+                    return Scanner.GetSocketErrorCode(socketException.SocketErrorCode);
                 }
                 ex = ex.InnerException;
             }
-            return 0;
+            return UnknownError;
         }
 
         void OnException(Exception ex)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Sysavik.PelroTec.Plugins.ICMP
 {
-    public class PingPlugin : Sysavik.PelroTec.Plugins.API.Plugin
+    public class PingPlugin : Plugin
     {
         public override string Name
         {

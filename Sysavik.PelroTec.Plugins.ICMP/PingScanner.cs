@@ -45,8 +45,8 @@ namespace Sysavik.PelroTec.Plugins.ICMP
         {
             if (e.Cancelled)
             {
-                // A cancelled request is reported with code 20 and an empty message.
-                OnError(20, "");
+                // A cancelled request is reported as TimeoutError with an empty message.
+                OnError(TimeoutError, "");
             }
             else if (e.Error != null)
             {
@@ -76,7 +76,7 @@ namespace Sysavik.PelroTec.Plugins.ICMP
                 }
                 else
                 {
-                    OnError(0, "");
+                    OnError(UnknownError, "");
                 }
             }
             // The Ping is released after every outcome, so each scanner sends exactly one request.
@@ -99,8 +99,8 @@ namespace Sysavik.PelroTec.Plugins.ICMP
                 }
             }
 
-            // Code 0 is used when no SocketException appears anywhere in the chain.
-            OnError(0, cause);
+            // UnknownError is used when no SocketException appears anywhere in the chain.
+            OnError(UnknownError, cause);
         }
 
         private void Close()

@@ -42,8 +42,8 @@ namespace Sysavik.PelroTec.Plugins.SNMP
       OidList.Add(oid);
 
       // The stored integer is cast straight to the enum with no range check. A missing key yields
-      // the value 1.
-      Version = (SnmpVersion)loader.GetIntDef(StringResolver.ResolveString(2031761256), 1);
+      // SNMPv2.
+      Version = (SnmpVersion)loader.GetIntDef(StringResolver.ResolveString(2031761256), (int)SnmpVersion.SNMPv2);
       Community = loader.GetStringDef(StringResolver.ResolveString(2031761274), StringResolver.ResolveString(2031761546));
       UserName = loader.GetStringDef(StringResolver.ResolveString(2031761559), string.Empty);
       // Unknown or empty names map to None. This lets Save omit the key for None and still read it

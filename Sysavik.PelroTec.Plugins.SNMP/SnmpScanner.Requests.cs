@@ -7,8 +7,8 @@ namespace Sysavik.PelroTec.Plugins.SNMP
         /// </summary>
         private enum RequestKind
         {
-            SnmpMessage,
-            SnmpMessageRequestReportMessage
+            Request,
+            Discovery
         }
     }
 }

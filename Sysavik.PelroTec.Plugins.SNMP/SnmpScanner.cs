@@ -50,11 +50,11 @@ namespace Sysavik.PelroTec.Plugins.SNMP
                 // SNMP v3 need a Report message
                 if (this.options.Version == SnmpVersion.SNMPv3)
                 {
-                    SendUdpMessage(RequestKind.SnmpMessageRequestReportMessage);
+                    SendUdpMessage(RequestKind.Discovery);
                 }
                 else
                 {
-                    SendUdpMessage(RequestKind.SnmpMessage);
+                    SendUdpMessage(RequestKind.Request);
                 }
             }
         }
@@ -62,13 +62,13 @@ namespace Sysavik.PelroTec.Plugins.SNMP
         /// <summary>
         /// Sends a UDP SNMP message.
         /// </summary>
-        private void SendUdpMessage(RequestKind option)
+        private void SendUdpMessage(RequestKind kind)
         {
             // Build the SNMP packet to send
             byte[] snmpPacket;
             try
             {
-                snmpPacket = BuildSnmpPacket(option);
+                snmpPacket = BuildSnmpPacket(kind);
             }
             catch (Exception ex)
             {
@@ -97,17 +97,17 @@ namespace Sysavik.PelroTec.Plugins.SNMP
             }
             catch (Exception ex)
             {
-                OnError(0, ex);
+                OnError(UnknownError, ex);
             }
         }
 
         /// <summary>
         /// Returns an SNMP packet.
         /// </summary>
-        private byte[] BuildSnmpPacket(RequestKind option)
+        private byte[] BuildSnmpPacket(RequestKind kind)
         {
             SnmpMessage snmpPacket;
-            if (option == RequestKind.SnmpMessageRequestReportMessage)
+            if (kind == RequestKind.Discovery)
             {
                 // Report messages are just an SNMP discovery message
                 snmpPacket = SnmpV3Message.BuildSnmpDiscoveryMessage();
@@ -209,7 +209,7 @@ namespace Sysavik.PelroTec.Plugins.SNMP
                         // Already received response or timed out
                         return;
                     }
-                    // Free the RecUdpPacket to avoid memory leak
+                    // Free receiveUdpPacket to avoid memory leak
                     this.receiveUdpPacket = null;
 
                     if (exception != null)
@@ -217,7 +217,7 @@ namespace Sysavik.PelroTec.Plugins.SNMP
                         var se = exception as SocketException;
                         if (se == null)
                         {
-                            OnError(0, exception);
+                            OnError(UnknownError, exception);
                             return;
                         }
                         // A MessageSize error is not treated as a failure. Execution falls through
@@ -240,11 +240,11 @@ namespace Sysavik.PelroTec.Plugins.SNMP
                     }
 
                     // Calculate elapsed time
-                    long resultTimeToLive = 0;
+                    long elapsedMs = 0;
                     if (stopWatch != null)
                     {
                         stopWatch.Stop();
-                        resultTimeToLive = stopWatch.ElapsedMilliseconds;
+                        elapsedMs = stopWatch.ElapsedMilliseconds;
                     }
 
                     // The reply is decoded into a message built with the same version and security
@@ -269,13 +269,12 @@ namespace Sysavik.PelroTec.Plugins.SNMP
                             resultMessage.Append(": ");
                             resultMessage.Append(snmpVarBind.GetData());
                         }
-                        string successDetails = resultMessage.ToString();
-                        OnSucceeded(0, successDetails);
+                        OnSucceeded(0, resultMessage.ToString());
                     }
                     else
                     {
                         resultMessage.Append(string.Format(" from SNMP agent {0}, byte count: {1}, time: {2}",
-                            this.destinationIp, count, resultTimeToLive));
+                            this.destinationIp, count, elapsedMs));
 
                         bool foundInactive = false;
                         bool foundActive = false;
@@ -335,7 +334,7 @@ namespace Sysavik.PelroTec.Plugins.SNMP
                 }
                 catch (Exception ex)
                 {
-                    OnError(0, ex);
+                    OnError(UnknownError, ex);
                 }
             }
         }
@@ -371,7 +370,7 @@ namespace Sysavik.PelroTec.Plugins.SNMP
             if (error.Is(ReportOids.usmStatsUnknownEngineIDs))
             {
                 // The EngineID is discovered, send the real message
-                SendUdpMessage(RequestKind.SnmpMessage);
+                SendUdpMessage(RequestKind.Request);
                 return;
             }
             // Any other report reply to discovery ends the scan with the matching error.
@@ -482,15 +481,14 @@ namespace Sysavik.PelroTec.Plugins.SNMP
             var snmpInt = data as IntegerValue;
             if (snmpInt != null)
             {
-                result = Convert.ToInt64(snmpInt.GetValue());
+                result = snmpInt.GetValue();
                 return true;
             }
             var snmpTime = data as BytesValue;
             if (snmpTime != null)
             {
                 var timeText = snmpTime.ToString();
-                var length = timeText.Length;
-                if (length > 2)
+                if (timeText.Length > 2)
                 {
                     if (timeText.EndsWith(" ms") ||
                         timeText.EndsWith(" sec") ||
@@ -558,7 +556,7 @@ namespace Sysavik.PelroTec.Plugins.SNMP
                         stopWatch = null;
                         receiveUdpPacket.Cancel();
                         receiveUdpPacket = null;
-                        OnError(20, string.Empty);
+                        OnError(TimeoutError, string.Empty);
                     }
                 }
             }

@@ -28,11 +28,11 @@ namespace Sysavik.PelroTec.Plugins.SQL
         public SqlOptions(IOptionsLoader loader)
             : base(loader)
         {
-            string sdbType = loader.GetStringDef("DbType", "");
+            string dbTypeName = loader.GetStringDef("DbType", "");
             DatabaseType dbType;
             // A missing or unparsable DbType falls back to ODBC. Enum.TryParse here is
             // case-sensitive and also accepts numeric text.
-            if (!string.IsNullOrEmpty(sdbType) && Enum.TryParse(sdbType, out dbType))
+            if (!string.IsNullOrEmpty(dbTypeName) && Enum.TryParse(dbTypeName, out dbType))
             {
                 DBType = dbType;
             }
@@ -58,8 +58,8 @@ namespace Sysavik.PelroTec.Plugins.SQL
             base.Save(writer);
 
             // Stored by enum name, matching the parse in the constructor.
-            string sdbType = Enum.GetName(typeof(DatabaseType), DBType);
-            writer.SetString("DbType", sdbType);
+            string dbTypeName = Enum.GetName(typeof(DatabaseType), DBType);
+            writer.SetString("DbType", dbTypeName);
             // Empty values are not written. On load they come back as "" through the defaults.
             if (!string.IsNullOrEmpty(Database))
             {

@@ -47,7 +47,7 @@ namespace Sysavik.PelroTec.Plugins.SQL
 
 		public void Init(ScannerOptions options)
 		{
-			SqlOptions o = (SqlOptions)options;
+			SqlOptions opt = (SqlOptions)options;
 
 			// The item order must match the index mapping in DBType. Reordering these items
 			// changes which type is saved.
@@ -57,19 +57,19 @@ namespace Sysavik.PelroTec.Plugins.SQL
 			edDBType.Items.Add("PostgreSQL");
 			edDBType.Items.Add("ODBC");
 
-			DBType = o.DBType;
-			Database = o.Database;
-			DataSource = o.DataSource;
-			ServiceName = o.ServiceName;
-			ConnectionString = o.ConnectionString;
-			Query = o.Query;
-			int port = o.Port;
-			int dp;
+			DBType = opt.DBType;
+			Database = opt.Database;
+			DataSource = opt.DataSource;
+			ServiceName = opt.ServiceName;
+			ConnectionString = opt.ConnectionString;
+			Query = opt.Query;
+			int port = opt.Port;
+			int defPort;
 			// The port box is ticked only when the stored port is positive and differs from the
 			// type default. For example, MySQL with a stored 0 or 3306 shows unticked with 3306.
-			if (SqlOptions.GetDefaultPort(DBType, out dp))
+			if (SqlOptions.GetDefaultPort(DBType, out defPort))
 			{
-				if ((port > 0) && (port != dp))
+				if ((port > 0) && (port != defPort))
 				{
 					cbPort.Checked = true;
 					Port = port;
@@ -77,7 +77,7 @@ namespace Sysavik.PelroTec.Plugins.SQL
 				else
 				{
 					cbPort.Checked = false;
-					Port = dp;
+					Port = defPort;
 				}
 			}
 			else
@@ -96,16 +96,16 @@ namespace Sysavik.PelroTec.Plugins.SQL
 
 		public void Apply(ScannerOptions options)
 		{
-			SqlOptions o = (SqlOptions)options;
+			SqlOptions opt = (SqlOptions)options;
 
-			o.DBType = DBType;
-			o.Database = Database;
+			opt.DBType = DBType;
+			opt.Database = Database;
 			// When the box is unticked, Port holds the type default, and Save leaves it out.
-			o.Port = Port;
-			o.DataSource = DataSource;
-			o.ServiceName = ServiceName;
-			o.ConnectionString = ConnectionString;
-			o.Query = Query;
+			opt.Port = Port;
+			opt.DataSource = DataSource;
+			opt.ServiceName = ServiceName;
+			opt.ConnectionString = ConnectionString;
+			opt.Query = Query;
 		}
 
 		#endregion

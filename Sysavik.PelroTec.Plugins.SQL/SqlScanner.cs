@@ -44,11 +44,11 @@ namespace Sysavik.PelroTec.Plugins.SQL
             {
                 // Queuing returns immediately; the scan's result arrives later through the
                 // callback.
-                ThreadPool.QueueUserWorkItem(this.BeginScan);
+                ThreadPool.QueueUserWorkItem(this.RunScan);
             }
             catch (Exception ex)
             {
-                OnError(0, ex);
+                OnError(UnknownError, ex);
             }
         }
 
@@ -56,7 +56,7 @@ namespace Sysavik.PelroTec.Plugins.SQL
         /// Runs on a thread-pool thread; every outcome is reported through exactly one OnSucceeded
         /// or OnError call, and any exception, including connection failures, becomes error code 0.
         /// </summary>
-        private void BeginScan(object threadObject)
+        private void RunScan(object threadObject)
         {
             try
             {
@@ -66,8 +66,7 @@ namespace Sysavik.PelroTec.Plugins.SQL
 
                     using (var command = connection.CreateCommand())
                     {
-                        string commandText = ScannerUtils.ReplaceMacros(options.Query, Address);
-                        command.CommandText = commandText;
+                        command.CommandText = ScannerUtils.ReplaceMacros(options.Query, Address);
                         command.CommandTimeout = options.TimeoutSec;
                         // ExecuteScalar yields null for an empty result set and DBNull.Value for a
                         // SQL NULL; both fall through to ValueNotFoundError, as does a value whose
@@ -104,7 +103,7 @@ namespace Sysavik.PelroTec.Plugins.SQL
             }
             catch (Exception ex)
             {
-                OnError(0, ex);
+                OnError(UnknownError, ex);
             }
         }
 
@@ -134,10 +133,9 @@ namespace Sysavik.PelroTec.Plugins.SQL
                         cb.DataSource = dataSource;
                         cb.InitialCatalog = options.Database;
 
-                        bool userEmpty = string.IsNullOrEmpty(account.User);
                         // An empty account user switches to Windows integrated authentication
                         // instead of SQL login.
-                        if (userEmpty)
+                        if (string.IsNullOrEmpty(account.User))
                         {
                             cb.IntegratedSecurity = true;
                         }
@@ -186,10 +184,9 @@ namespace Sysavik.PelroTec.Plugins.SQL
                         cb.DataSource = string.Format("(DESCRIPTION=(ADDRESS=(PROTOCOL=TCP)(HOST={0})(PORT={1}))(CONNECT_DATA=(SERVICE_NAME={2})))", Host, options.Port, options.ServiceName);
 
                         // В качестве User ID нужно использовать "/" Иначе будет ошибка соединения.
-                        bool userEmpty = string.IsNullOrEmpty(account.User);
                         // The "/" user id requests OS-authenticated login when no account user is
                         // set.
-                        if (userEmpty)
+                        if (string.IsNullOrEmpty(account.User))
                         {
                             cb.UserID = "/";
                         }

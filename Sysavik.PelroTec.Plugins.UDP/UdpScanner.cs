@@ -78,7 +78,7 @@ namespace Sysavik.PelroTec.Plugins.UDP
                     int code = GetSocketErrorCode(ex.SocketErrorCode);
                     base.OnError(code, ex);
                 } catch (Exception ex) {
-                    base.OnError(0, ex);
+                    base.OnError(UnknownError, ex);
                 }
             }
         }
@@ -104,7 +104,7 @@ namespace Sysavik.PelroTec.Plugins.UDP
                             return;
                         }
                     } else {
-                        base.OnError(0, ex);
+                        base.OnError(UnknownError, ex);
                         return;
                     }
                 }
@@ -129,7 +129,7 @@ namespace Sysavik.PelroTec.Plugins.UDP
                     stopwatch = null;
                     timedOut = packet;
                     packet = null;
-                    base.OnError(20, "");
+                    base.OnError(TimeoutError, "");
                 }
             }
             // Cancelled outside locker: a shared socket's receive callback holds the socket table's

@@ -11,19 +11,19 @@ namespace Sysavik.PelroTec.Plugins.UDP
     /// </summary>
     public class UdpServer : UdpTransfer
     {
-        private class SocketPackages
+        private class SocketPackets
         {
-            public readonly HashSet<UdpServerPacket> Packages = new HashSet<UdpServerPacket>();
+            public readonly HashSet<UdpServerPacket> Packets = new HashSet<UdpServerPacket>();
 
             public volatile Socket Socket;
 
-            public SocketPackages(Socket socket)
+            public SocketPackets(Socket socket)
             {
                 Socket = socket;
             }
         }
 
-        private static readonly Dictionary<EndPoint, SocketPackages> localSockets = new Dictionary<EndPoint, SocketPackages>();
+        private static readonly Dictionary<EndPoint, SocketPackets> localSockets = new Dictionary<EndPoint, SocketPackets>();
 
         private readonly int localPort;
 
@@ -32,23 +32,23 @@ namespace Sysavik.PelroTec.Plugins.UDP
             this.localPort = localPort;
         }
 
-        public override UdpPacket Send(byte[] sendBuffer, IPAddress ip, int port, bool checkRemotePort, UdpCallbackDelegate callback)
+        public override UdpPacket Send(byte[] sendBuffer, IPAddress ip, int remotePort, bool checkRemotePort, UdpCallbackDelegate callback)
         {
-            // The bind port is localPort; port is the destination port. IPv4 and IPv6 targets get
+            // The bind port is localPort, not remotePort. IPv4 and IPv6 targets get
             // separate wildcard keys.
             EndPoint endPoint = new IPEndPoint(ip.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any, localPort);
 
             // One static lock covers the table, every packet set and all callbacks, so a
             // completion on another thread waits until the packet is registered below.
             lock (localSockets) {
-                SocketPackages packages;
+                SocketPackets packets;
                 UdpServerPacket packet;
-                if (!localSockets.TryGetValue(endPoint, out packages)) {
+                if (!localSockets.TryGetValue(endPoint, out packets)) {
                     var socket = new Socket(ip.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
                     try {
                         socket.Bind(endPoint);
-                        packages = new SocketPackages(socket);
-                        packet = new UdpServerPacket(packages, ip, port, checkRemotePort, callback);
+                        packets = new SocketPackets(socket);
+                        packet = new UdpServerPacket(packets, ip, remotePort, checkRemotePort, callback);
                         packet.Send(sendBuffer);
                     } catch {
                         socket.Dispose();
@@ -56,38 +56,38 @@ namespace Sysavik.PelroTec.Plugins.UDP
                     }
                     // Added only after the first send has started, so a failed bind or send leaves
                     // no entry.
-                    localSockets.Add(endPoint, packages);
+                    localSockets.Add(endPoint, packets);
                 } else {
-                    packet = new UdpServerPacket(packages, ip, port, checkRemotePort, callback);
+                    packet = new UdpServerPacket(packets, ip, remotePort, checkRemotePort, callback);
                     packet.Send(sendBuffer);
                 }
-                packages.Packages.Add(packet);
+                packets.Packets.Add(packet);
                 return packet;
             }
         }
 
         private class UdpServerPacket : UdpPacket
         {
-            public readonly SocketPackages Owner;
+            public readonly SocketPackets Owner;
             private readonly IPAddress ip;
-            private readonly int port;
+            private readonly int remotePort;
             private readonly bool checkRemotePort;
             private readonly UdpCallbackDelegate callback;
             private readonly byte[] recvBuffer = new byte[0x10000];
 
-            public UdpServerPacket(SocketPackages owner, IPAddress ip, int port, bool checkRemotePort, UdpCallbackDelegate callback)
+            public UdpServerPacket(SocketPackets owner, IPAddress ip, int remotePort, bool checkRemotePort, UdpCallbackDelegate callback)
             {
                 Owner = owner;
                 this.ip = ip;
-                this.port = port;
+                this.remotePort = remotePort;
                 this.checkRemotePort = checkRemotePort;
                 this.callback = callback;
             }
 
             public void Send(byte[] sendBuffer)
             {
-                EndPoint receiveEndpoint = new IPEndPoint(ip, port);
-                EndPoint sendEndpoint = new IPEndPoint(ip, port);
+                EndPoint receiveEndpoint = new IPEndPoint(ip, remotePort);
+                EndPoint sendEndpoint = new IPEndPoint(ip, remotePort);
 
                 var socket = Owner.Socket;
                 // Each request posts its own receive on the shared socket before sending.
@@ -117,31 +117,31 @@ namespace Sysavik.PelroTec.Plugins.UDP
                         return;
                     }
                     try {
-                        EndPoint endPoint = new IPEndPoint(ip, port);
+                        EndPoint endPoint = new IPEndPoint(ip, remotePort);
                         int len = Owner.Socket.EndReceiveFrom(res, ref endPoint);
                         var remote = (IPEndPoint)endPoint;
 
-                        // Copy, because Cancel removes entries from Owner.Packages during the
+                        // Copy, because Cancel removes entries from Owner.Packets during the
                         // loop.
-                        var packages = new List<UdpServerPacket>(Owner.Packages);
+                        var waiting = new List<UdpServerPacket>(Owner.Packets);
 
                         bool found = false;
-                        foreach (var pkg in packages) {
-                            if (!Equals(remote.Address, pkg.ip)) {
+                        foreach (var packet in waiting) {
+                            if (!Equals(remote.Address, packet.ip)) {
                                 continue;
                             }
                             // One datagram completes every request waiting on that host, and any
                             // remote port matches when checkRemotePort is false.
-                            if (!pkg.checkRemotePort || Equals(remote.Port, pkg.port)) {
-                                pkg.Cancel();
-                                pkg.callback(recvBuffer, len, remote.Port, null);
+                            if (!packet.checkRemotePort || remote.Port == packet.remotePort) {
+                                packet.Cancel();
+                                packet.callback(recvBuffer, len, remote.Port, null);
                                 found = true;
                             }
                         }
 
                         // Datagrams from unrelated senders re-arm the receive and keep waiting.
                         if (!found) {
-                            endPoint = new IPEndPoint(ip, port);
+                            endPoint = new IPEndPoint(ip, remotePort);
                             Owner.Socket.BeginReceiveFrom(recvBuffer, 0, recvBuffer.Length, SocketFlags.None, ref endPoint, RecvCallback, null);
                         }
                     } catch (Exception ex) {
@@ -157,7 +157,7 @@ namespace Sysavik.PelroTec.Plugins.UDP
                     if (Owner.Socket == null) {
                         return;
                     }
-                    if (Owner.Packages.Remove(this) && Owner.Packages.Count == 0) {
+                    if (Owner.Packets.Remove(this) && Owner.Packets.Count == 0) {
                         // LocalEndPoint equals the wildcard key built in Send, since IPEndPoint
                         // compares by value.
                         localSockets.Remove(Owner.Socket.LocalEndPoint);

@@ -15,7 +15,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
         /// <summary>
         /// Result codes reported through OnError.
         /// </summary>
-        private const int ErroneousValue = 50001;
+        private const int ErroneousValueError = 50001;
         private const int ValueNotFoundError = 50003;
         private const int UnableToExecuteError = 50004;
 
@@ -42,11 +42,11 @@ namespace Sysavik.PelroTec.Plugins.WMI
             {
                 // The query runs off the caller's thread, and only a failure to queue the work is
                 // caught here.
-                ThreadPool.QueueUserWorkItem(ExecuteProcess);
+                ThreadPool.QueueUserWorkItem(ExecuteQuery);
             }
             catch (Exception ex)
             {
-                OnError(0, ex);
+                OnError(UnknownError, ex);
             }
         }
 
@@ -72,7 +72,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
             return false;
         }
 
-        private void ExecuteProcess(object state)
+        private void ExecuteQuery(object state)
         {
             try
             {
@@ -85,7 +85,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
                     wmiConnectionOptions.SecurePassword = account.Password;
                 // Both the connection and the enumeration share Options.TimeoutSec.
                 wmiConnectionOptions.Timeout = TimeSpan.FromSeconds(Options.TimeoutSec);
-                var wmiManagementOptions = new ManagementScope(
+                var wmiScope = new ManagementScope(
                     "\\\\" + Host + "\\" + Namespace, wmiConnectionOptions);
                 var wmiEnumerationOptions = new EnumerationOptions();
                 wmiEnumerationOptions.Timeout = TimeSpan.FromSeconds(Options.TimeoutSec);
@@ -94,7 +94,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
                 wmiEnumerationOptions.EnumerateDeep = true;
                 ObjectQuery query = new SelectQuery(Query);
                 using (var objectSearcher = new ManagementObjectSearcher(
-                    wmiManagementOptions, query, wmiEnumerationOptions)
+                    wmiScope, query, wmiEnumerationOptions)
                     )
                 {
                     var props = new List<PropertyData>();
@@ -144,7 +144,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
         }
 
         /// <summary>
-        /// Any value inside the inactive range reports ErroneousValue even when other values are
+        /// Any value inside the inactive range reports ErroneousValueError even when other values are
         /// active; no values at all reports ValueNotFoundError.
         /// </summary>
         private void ProcessValues(List<long> values, string details)
@@ -188,7 +188,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
 
             if (hasInactive)
             {
-                OnError(ErroneousValue, details);
+                OnError(ErroneousValueError, details);
                 return;
             }
             if (hasActive)

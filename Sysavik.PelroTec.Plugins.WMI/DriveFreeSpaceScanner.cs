@@ -29,19 +29,19 @@ namespace Sysavik.PelroTec.Plugins.WMI
         {
             get
             {
-                var lv = new HashSet<char>();
-                string low = options.Drives.ToLowerInvariant();
-                for (int i = 0; i < low.Length; ++i)
+                var letters = new HashSet<char>();
+                string drives = options.Drives.ToLowerInvariant();
+                for (int i = 0; i < drives.Length; ++i)
                 {
-                    char ch = low[i];
+                    char ch = drives[i];
                     if (ch >= 'a' && ch <= 'z')
                     {
-                        lv.Add(ch);
+                        letters.Add(ch);
                     }
                 }
 
                 // No letters means every local disk (DriveType=3) that has a drive letter.
-                if (lv.Count == 0)
+                if (letters.Count == 0)
                 {
                     return "SELECT DriveLetter, FreeSpace FROM Win32_Volume WHERE DriveType=3 and DriveLetter IS NOT NULL";
                 }
@@ -49,10 +49,10 @@ namespace Sysavik.PelroTec.Plugins.WMI
                 {
                     // Letters are de-duplicated and sorted for a stable query: "D: c, C" gives
                     // "WHERE DriveLetter='c:' or DriveLetter='d:'".
-                    var lst = new List<char>(lv);
-                    lst.Sort();
+                    var sortedLetters = new List<char>(letters);
+                    sortedLetters.Sort();
                     var sb = new StringBuilder();
-                    foreach(char ch in lst)
+                    foreach(char ch in sortedLetters)
                     {
                         if (sb.Length == 0)
                         {

@@ -69,18 +69,18 @@ namespace Sysavik.PelroTec.Plugins.WMI
 
         public void Init(ScannerOptions options)
         {
-            TemperatureOptions o = (TemperatureOptions)options;
+            TemperatureOptions opt = (TemperatureOptions)options;
             // If the stored unit is neither Celsius nor Fahrenheit, both buttons stay unchecked.
-            rbCelsius.Checked = (o.Unit == MeasurementUnit.Celsius);
-            rbFahrenheit.Checked = (o.Unit == MeasurementUnit.Fahrenheit);
+            rbCelsius.Checked = (opt.Unit == MeasurementUnit.Celsius);
+            rbFahrenheit.Checked = (opt.Unit == MeasurementUnit.Fahrenheit);
         }
 
         public void Apply(ScannerOptions options)
         {
-            TemperatureOptions o = (TemperatureOptions)options;
+            TemperatureOptions opt = (TemperatureOptions)options;
             // Any state other than Celsius checked is stored as Fahrenheit, so this panel only
             // ever writes those two units.
-            o.Unit = rbCelsius.Checked ? MeasurementUnit.Celsius : MeasurementUnit.Fahrenheit;
+            opt.Unit = rbCelsius.Checked ? MeasurementUnit.Celsius : MeasurementUnit.Fahrenheit;
         }
 
         /// <summary> 

@@ -59,8 +59,7 @@ namespace Sysavik.PelroTec.Plugins.WMI
                 return false;
             }
 
-            TemperatureOptions temperatureOptions = (TemperatureOptions)Options;
-            switch (temperatureOptions.Unit)
+            switch (Options.Unit)
             {
                 case MeasurementUnit.Celsius:
                     // deci Kelvin

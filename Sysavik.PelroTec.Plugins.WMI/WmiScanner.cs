@@ -55,15 +55,15 @@ namespace Sysavik.PelroTec.Plugins.WMI
         /// </summary>
         protected override string GetDetails(List<System.Management.PropertyData> props)
         {
-            var s = new StringBuilder();
-            s.AppendLine(Query);
+            var sb = new StringBuilder();
+            sb.AppendLine(Query);
             foreach (var prop in props)
             {
-                s.Append(prop.Name);
-                s.Append(": ");
-                s.AppendLine(prop.Value != null ? prop.Value.ToString() : "");
+                sb.Append(prop.Name);
+                sb.Append(": ");
+                sb.AppendLine(prop.Value != null ? prop.Value.ToString() : "");
             }
-            return s.ToString();
+            return sb.ToString();
         }
     }
 }

@@ -117,10 +117,10 @@ namespace Sysavik.PelroTec.Plugins.Web {
 		/// The prefix and the value editor only matter when the number is read from the page body.
 		/// </summary>
 		void UpdateState() {
-			bool v = (Measure == UriMeasureType.ValueFromContent);
-			lbValuePrefix.Enabled = v;
-			edValuePrefix.Enabled = v;
-			ValuePluginEditor.Enabled = v;
+			bool valueFromContent = (Measure == UriMeasureType.ValueFromContent);
+			lbValuePrefix.Enabled = valueFromContent;
+			edValuePrefix.Enabled = valueFromContent;
+			ValuePluginEditor.Enabled = valueFromContent;
 		}
 
 		/// <summary>

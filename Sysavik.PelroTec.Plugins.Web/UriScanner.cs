@@ -15,14 +15,7 @@ namespace Sysavik.PelroTec.Plugins.Web {
 	public class UriScanner : DnsScanner {
 		private const int
 			NoStatusCodeError = 50001,
-			TextPrefixNotFoundError = 50002,
-			InternalError = 0,
-			RequestForciblyCanceled = 20,
-			UnsupportedProtocolError = 24,
-			InvalidPermissionsError = 25,
-			InvalidAddressFormatError = 26,
-			RequestCanceled = 30,
-			ParseError = 31;
+			TextPrefixNotFoundError = 50002;
 
 		private readonly object locker = new object();
 		/// <summary>
@@ -72,14 +65,14 @@ namespace Sysavik.PelroTec.Plugins.Web {
 								request.Headers.Add("Authorization", "Basic " + encodedLogin);
 								break;
 							case AuthorizationType.ByPassword:
-								NetworkCredential myNetworkCredential = new NetworkCredential(user, account.Password);
-								CredentialCache myCredentialCache = new CredentialCache();
+								NetworkCredential credential = new NetworkCredential(user, account.Password);
+								CredentialCache credentialCache = new CredentialCache();
 								// Registered for both Basic and Digest, so whichever scheme the
 								// server asks for can be answered.
-								myCredentialCache.Add(request.RequestUri, "Basic", myNetworkCredential);
-								myCredentialCache.Add(request.RequestUri, "Digest", myNetworkCredential);
+								credentialCache.Add(request.RequestUri, "Basic", credential);
+								credentialCache.Add(request.RequestUri, "Digest", credential);
 								request.PreAuthenticate = true;
-								request.Credentials = myCredentialCache;
+								request.Credentials = credentialCache;
 								break;
 						}
 					}
@@ -95,16 +88,16 @@ namespace Sysavik.PelroTec.Plugins.Web {
 					OnError(code, e);
 					Close();
 				} catch (NotSupportedException e) {
-					OnError(UnsupportedProtocolError, e);
+					OnError(UnknownUriSchemeError, e);
 					Close();
 				} catch (System.Security.SecurityException e) {
-					OnError(InvalidPermissionsError, e);
+					OnError(AccessDeniedError, e);
 					Close();
 				} catch (UriFormatException e) {
-					OnError(InvalidAddressFormatError, e);
+					OnError(InvalidUriError, e);
 					Close();
 				} catch (Exception e) {
-					OnError(InternalError, e);
+					OnError(UnknownError, e);
 					Close();
 				};
 			}
@@ -165,13 +158,13 @@ namespace Sysavik.PelroTec.Plugins.Web {
 					if (e.Response != null)
 						e.Response.Close();
 				} catch (NotSupportedException e) {
-					OnError(UnsupportedProtocolError, e);
+					OnError(UnknownUriSchemeError, e);
 				} catch (System.Security.SecurityException e) {
-					OnError(InvalidPermissionsError, e);
+					OnError(AccessDeniedError, e);
 				} catch (UriFormatException e) {
-					OnError(InvalidAddressFormatError, e);
+					OnError(InvalidUriError, e);
 				} catch (Exception e) {
-					OnError(InternalError, e);
+					OnError(UnknownError, e);
 				}
 				// Clearing the request on every outcome stops a later Tick from reporting a
 				// timeout.
@@ -199,7 +192,7 @@ namespace Sysavik.PelroTec.Plugins.Web {
 			if (string.IsNullOrEmpty(options.Regex)) {
 				int index = ScannerUtils.FindFirstNumber(content);
 				if (index < 0) {
-					OnError(ParseError, details);
+					OnError(ValueNotFoundError, details);
 					return;
 				}
 				content = content.Substring(index);
@@ -207,18 +200,18 @@ namespace Sysavik.PelroTec.Plugins.Web {
 			long value;
 			string unparsed;
 			if (ScannerUtils.TryParseLong(content, options.Regex, options.Multiplier, out value, out unparsed)) {
-				// Values inside the inactive range are reported as RequestCanceled instead of as a
+				// Values inside the inactive range are reported as ValueOutOfRangeError instead of as a
 				// value.
 				if (options.InactiveByValue &&
 					ScannerUtils.Between(value, options.InactiveMinValue, options.InactiveMaxValue)) {
-					OnError(RequestCanceled, details);
+					OnError(ValueOutOfRangeError, details);
 				} else {
 					OnSucceeded(value, details);
 				}
 			} else if (!string.IsNullOrEmpty(options.Regex) && !string.IsNullOrEmpty(unparsed)) {
 				OnSucceeded(unparsed, details);
 			} else {
-				OnError(ParseError, details);
+				OnError(ValueNotFoundError, details);
 			}
 		}
 
@@ -234,12 +227,12 @@ namespace Sysavik.PelroTec.Plugins.Web {
 			lock (locker) {
 				if (request != null && stopwatch != null &&
 					stopwatch.ElapsedMilliseconds > Options.TimeoutSec * 1000) {
-					WebRequest r = request;
+					WebRequest pendingRequest = request;
 					request = null;
 					try {
-						r.Abort();
+						pendingRequest.Abort();
 					} catch { }
-					OnError(RequestForciblyCanceled, "");
+					OnError(TimeoutError, "");
 				}
 			};
 		}

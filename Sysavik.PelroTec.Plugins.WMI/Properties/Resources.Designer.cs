@@ -26,10 +26,10 @@ namespace Sysavik.PelroTec.Plugins.WMI.Properties
             {
                 if (object.ReferenceEquals(resourceMan, null))
                 {
-                    ResourceManager temp0 = new ResourceManager(
+                    ResourceManager temp = new ResourceManager(
                         "Sysavik.PelroTec.Plugins.WMI.Properties.Resources",
                         typeof(Resources).Assembly);
-                    resourceMan = temp0;
+                    resourceMan = temp;
                 }
                 return resourceMan;
             }

@@ -94,9 +94,9 @@ namespace Sysavik.WOL {
         }
 
         private static bool TryGetIP(string s, out System.Net.IPAddress ip) {
-            System.Net.IPAddress[] ip4 = null;
+            System.Net.IPAddress[] addresses = null;
             try {
-                ip4 = System.Net.Dns.GetHostAddresses(s);
+                addresses = System.Net.Dns.GetHostAddresses(s);
             }catch {
                 // On failure the out value is still set to Any, because C# requires it assigned
                 // before returning.
@@ -105,14 +105,14 @@ namespace Sysavik.WOL {
             }
             // An IPv4 result is preferred so the packet can go to a broadcast-capable address; any
             // other family is used only when no IPv4 address came back.
-            foreach (var a in ip4) {
-                if (a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) {
-                    ip = a;
+            foreach (var address in addresses) {
+                if (address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) {
+                    ip = address;
                     return true;
                 }
             }
-            if (ip4.Length > 0) {
-                ip = ip4[0];
+            if (addresses.Length > 0) {
+                ip = addresses[0];
                 return true;
             }
             ip = System.Net.IPAddress.Any;
@@ -136,13 +136,13 @@ namespace Sysavik.WOL {
 
         private static void Send(byte[] mac, System.Net.IPAddress ip, int port) {
             byte[] payload = GetBuffer(mac);
-            using (System.Net.Sockets.UdpClient dst = new System.Net.Sockets.UdpClient(ip.AddressFamily)) {
-                dst.EnableBroadcast = true;
+            using (System.Net.Sockets.UdpClient client = new System.Net.Sockets.UdpClient(ip.AddressFamily)) {
+                client.EnableBroadcast = true;
                 // The IPv4 header flag; an IPv6 socket has no such option.
                 if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) {
-                    dst.DontFragment = true;
+                    client.DontFragment = true;
                 }
-                dst.Send(payload, payload.Length, new System.Net.IPEndPoint(ip, port));
+                client.Send(payload, payload.Length, new System.Net.IPEndPoint(ip, port));
                 // The pause gives the datagram time to leave before the socket is closed.
                 System.Threading.Thread.Sleep(300);
             }

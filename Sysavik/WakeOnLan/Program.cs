@@ -102,9 +102,9 @@ namespace WakeOnLan {
 			}
 			// Prefers the first IPv4 result; otherwise the first address of any family is used, and
 			// Send opens a UdpClient of that family.
-			foreach (IPAddress nip in ips) {
-				if (nip.AddressFamily == AddressFamily.InterNetwork) {
-					ip = nip;
+			foreach (IPAddress address in ips) {
+				if (address.AddressFamily == AddressFamily.InterNetwork) {
+					ip = address;
 					return true;
 				}
 			}
