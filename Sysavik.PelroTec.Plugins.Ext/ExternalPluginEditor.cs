@@ -76,33 +76,33 @@ namespace Sysavik.PelroTec.Plugins.Ext
             // Paths inside the application folder are kept relative to it.
             string baseDir = Path.GetDirectoryName(Application.ExecutablePath);
 
-            using (OpenFileDialog d = new OpenFileDialog())
+            using (OpenFileDialog dialog = new OpenFileDialog())
             {
-                d.CheckFileExists = true;
-                d.Filter = "Executable Files (*.exe; *.bat; *.cmd)|*.exe;*.bat;*.cmd|All Files (*.*)|*.*";
-                d.Multiselect = false;
-                d.Title = "Choose File";
-                d.RestoreDirectory = true;
-                d.DefaultExt = "exe";
+                dialog.CheckFileExists = true;
+                dialog.Filter = "Executable Files (*.exe; *.bat; *.cmd)|*.exe;*.bat;*.cmd|All Files (*.*)|*.*";
+                dialog.Multiselect = false;
+                dialog.Title = "Choose File";
+                dialog.RestoreDirectory = true;
+                dialog.DefaultExt = "exe";
 
                 if (!string.IsNullOrEmpty(file))
                 {
                     // A stored name may be relative or hold environment variables, so it is
                     // resolved against baseDir before it seeds the dialog.
                     string fileName = ExternalPluginUtils.GetFullFileName(baseDir, file);
-                    d.InitialDirectory = Path.GetDirectoryName(fileName);
-                    d.FileName = fileName;
+                    dialog.InitialDirectory = Path.GetDirectoryName(fileName);
+                    dialog.FileName = fileName;
                 }
                 else if (!string.IsNullOrEmpty(baseDir))
                 {
-                    d.InitialDirectory = baseDir;
+                    dialog.InitialDirectory = baseDir;
                 }
 
-                if (d.ShowDialog(this) == DialogResult.OK)
+                if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
                     // A file under baseDir is stored relative to it, and any other file keeps its
                     // full path.
-                    file = ExternalPluginUtils.GetRelationFileName(baseDir, d.FileName);
+                    file = ExternalPluginUtils.GetRelationFileName(baseDir, dialog.FileName);
                     edFile.Text = file;
                 }
             }
@@ -140,12 +140,12 @@ namespace Sysavik.PelroTec.Plugins.Ext
             lbInactiveMaxExitCode.Enabled = cbInactiveByExitCode.Checked;
             edInactiveMaxExitCode.Enabled = cbInactiveByExitCode.Checked;
 
-            bool flag = edMeasure.SelectedIndex == 1;
-            lbValuePrefix.Enabled = flag;
-            edValuePrefix.Enabled = flag;
-            lbEncoding.Enabled = flag;
-            edEncoding.Enabled = flag;
-            ValuePluginEditor.Enabled = flag;
+            bool extractValue = edMeasure.SelectedIndex == 1;
+            lbValuePrefix.Enabled = extractValue;
+            edValuePrefix.Enabled = extractValue;
+            lbEncoding.Enabled = extractValue;
+            edEncoding.Enabled = extractValue;
+            ValuePluginEditor.Enabled = extractValue;
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace Sysavik.PelroTec.Plugins.Ext
             }
             catch (Exception e)
             {
-                OnError(0, e);
+                OnError(UnknownError, e);
             }
         }
 
@@ -83,60 +83,60 @@ namespace Sysavik.PelroTec.Plugins.Ext
                 args = ScannerUtils.ReplaceMacros(args, Address);
                 args = ExternalPluginUtils.ExpandEnvironmentVariables(args);
 
-                using (Process p = new Process())
+                using (Process process = new Process())
                 {
-                    p.StartInfo.FileName = file;
-                    p.StartInfo.Arguments = args;
-                    p.StartInfo.ErrorDialog = false;
-                    p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                    p.StartInfo.CreateNoWindow = true;
+                    process.StartInfo.FileName = file;
+                    process.StartInfo.Arguments = args;
+                    process.StartInfo.ErrorDialog = false;
+                    process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                    process.StartInfo.CreateNoWindow = true;
                     // Redirecting output requires UseShellExecute to be false.
-                    p.StartInfo.UseShellExecute = false;
+                    process.StartInfo.UseShellExecute = false;
 
                     if (options.ExtractValue)
                     {
-                        p.StartInfo.RedirectStandardOutput = true;
-                        p.StartInfo.RedirectStandardError = true;
+                        process.StartInfo.RedirectStandardOutput = true;
+                        process.StartInfo.RedirectStandardError = true;
                         // An unknown encoding name throws here and is reported as
                         // UnableToExecuteError by the catch below.
                         Encoding encoding = Encoding.GetEncoding(options.Encoding);
-                        p.StartInfo.StandardOutputEncoding = encoding;
-                        p.StartInfo.StandardErrorEncoding = encoding;
+                        process.StartInfo.StandardOutputEncoding = encoding;
+                        process.StartInfo.StandardErrorEncoding = encoding;
                     }
 
                     Stopwatch stopwatch = new Stopwatch();
                     stopwatch.Start();
-                    p.Start();
+                    process.Start();
                     // Both pipes are read while the program runs, so output larger than a pipe's
                     // buffer cannot block it.
                     Task<string> output = null, error = null;
                     if (options.ExtractValue)
                     {
-                        output = p.StandardOutput.ReadToEndAsync();
-                        error = p.StandardError.ReadToEndAsync();
+                        output = process.StandardOutput.ReadToEndAsync();
+                        error = process.StandardError.ReadToEndAsync();
                     }
 
                     // The timeout is in milliseconds, so TimeoutSec 30 gives 30000. The measured
                     // duration includes process startup.
-                    if (!p.WaitForExit(options.TimeoutSec * 1000))
+                    if (!process.WaitForExit(options.TimeoutSec * 1000))
                     {
                         try
                         {
                             // The process may exit between the wait and the kill, so a failed kill
                             // is ignored.
-                            p.Kill();
+                            process.Kill();
                         }
                         catch
                         {
                             // ignore error
                         }
-                        OnError(20, "");
+                        OnError(TimeoutError, "");
                         return;
                     }
 
                     stopwatch.Stop();
                     long duration = stopwatch.ElapsedMilliseconds;
-                    int exitCode = p.ExitCode;
+                    int exitCode = process.ExitCode;
                     string content;
                     string details;
                     if (options.ExtractValue)
@@ -190,28 +190,28 @@ namespace Sysavik.PelroTec.Plugins.Ext
             // prefix at the very end leaves an empty string.
             if (!string.IsNullOrEmpty(options.ValuePrefix))
             {
-                string s = ScannerUtils.ReplaceMacros(options.ValuePrefix, Address);
-                int p = content.IndexOf(s, StringComparison.CurrentCulture);
-                if (p < 0)
+                string prefix = ScannerUtils.ReplaceMacros(options.ValuePrefix, Address);
+                int index = content.IndexOf(prefix, StringComparison.CurrentCulture);
+                if (index < 0)
                 {
                     OnError(TextPrefixNotFoundError, details);
                     return;
                 }
-                p += s.Length;
-                content = p >= content.Length ? "" : content.Substring(p);
+                index += prefix.Length;
+                content = index >= content.Length ? "" : content.Substring(index);
             }
 
             if (string.IsNullOrEmpty(options.Regex))
             {
                 // Without a regex, parsing starts at the first number in the text, and text with
-                // no number gives error 31.
-                int p = ScannerUtils.FindFirstNumber(content);
-                if (p < 0)
+                // no number gives ValueNotFoundError.
+                int index = ScannerUtils.FindFirstNumber(content);
+                if (index < 0)
                 {
-                    OnError(31, details);
+                    OnError(ValueNotFoundError, details);
                     return;
                 }
-                content = content.Substring(p);
+                content = content.Substring(index);
             }
 
             long value;
@@ -221,7 +221,7 @@ namespace Sysavik.PelroTec.Plugins.Ext
                 if (options.InactiveByValue &&
                     ScannerUtils.Between(value, options.InactiveMinValue, options.InactiveMaxValue))
                 {
-                    OnError(30, details);
+                    OnError(ValueOutOfRangeError, details);
                     return;
                 }
 
@@ -234,7 +234,7 @@ namespace Sysavik.PelroTec.Plugins.Ext
             }
             else
             {
-                OnError(31, details);
+                OnError(ValueNotFoundError, details);
             }
         }
     }

@@ -58,7 +58,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
                 {
                     // BeginConnect throws ArgumentOutOfRangeException for a port outside the valid
                     // range.
-                    OnError (23, "");
+                    OnError (InvalidPortNumberError, "");
                     Close();
                 }
                 catch (SocketException sockEx)
@@ -69,7 +69,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
                 }
                 catch (Exception ex)
                 {
-                    OnError (0, ex);
+                    OnError (UnknownError, ex);
                     Close();
                 }
             }
@@ -113,7 +113,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
                 }
                 catch (Exception ex)
                 {
-                    OnError(0, ex);
+                    OnError(UnknownError, ex);
                 }
 
                 Close();
@@ -121,11 +121,11 @@ namespace Sysavik.PelroTec.Plugins.Mail
         }
 
         private bool ValidateCertificate (Object sender, X509Certificate certificate, X509Chain chain,
-                                          SslPolicyErrors sslpolicyerrors)
+                                          SslPolicyErrors sslPolicyErrors)
         {
             // Only certificates with no policy errors are accepted. A rejection surfaces as
             // AuthenticationException and is reported as SSLAuthenticationError.
-            return sslpolicyerrors == SslPolicyErrors.None;
+            return sslPolicyErrors == SslPolicyErrors.None;
         }
 
         private void BeginAuthenticateAsClientCallback(IAsyncResult res)
@@ -148,7 +148,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
                 }
                 catch (Exception ex)
                 {
-                    OnError(0, ex);
+                    OnError(UnknownError, ex);
                 }
 
                 Close();
@@ -171,7 +171,6 @@ namespace Sysavik.PelroTec.Plugins.Mail
 
             // Stopped after the closing command, so the time includes the full session.
             stopwatch.Stop();
-            var t = stopwatch.ElapsedMilliseconds;
 
             if (options.Unit == MeasurementUnit.Pieces)
             {
@@ -182,7 +181,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
             }
             else
             {
-                OnSucceeded(t, msg);
+                OnSucceeded(stopwatch.ElapsedMilliseconds, msg);
             }
         }
 
@@ -382,7 +381,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
             // A multi-line reply such as LIST or TOP runs after its "+OK" line to a line holding
             // only "."; end of stream also ends it.
             string line;
-            while ((line = ReadLineASCI(stream)).Length > 0 && line.TrimEnd('\r') != ".")
+            while ((line = ReadLineASCII(stream)).Length > 0 && line.TrimEnd('\r') != ".")
             {
                 responseBuilder.Append(line);
                 responseBuilder.Append('\n');
@@ -413,12 +412,12 @@ namespace Sysavik.PelroTec.Plugins.Mail
 
         private string ReadResponsePOP3(Stream stream)
         {
-            string s = ReadLineASCI(stream);
+            string line = ReadLineASCII(stream);
             // Anything but a "+" reply throws, so any failed step aborts the dialogue and is
             // reported by the callback's catch.
-            if (s.StartsWith("+", StringComparison.OrdinalIgnoreCase))
-                return s;
-            throw new ApplicationException("POP3 server did not respond with OK response. The response was:\n" + s);
+            if (line.StartsWith("+", StringComparison.OrdinalIgnoreCase))
+                return line;
+            throw new ApplicationException("POP3 server did not respond with OK response. The response was:\n" + line);
         }
 
         private string ReadResponseSMTP(Stream stream)
@@ -432,7 +431,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
             // malformed lines keep the loop reading; end of stream ends it with no code.
             do
             {
-                line = ReadLineASCI(stream);
+                line = ReadLineASCII(stream);
                 responseBuilder.Append(line);
                 responseBuilder.Append('\n');
             } while (line.Length > 0 && (line.Length <= 3 ||
@@ -465,7 +464,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
             string line;
             do
             {
-                line = ReadLineASCI(stream);
+                line = ReadLineASCII(stream);
                 responseBuilder.Append(line);
                 responseBuilder.Append('\n');
             } while (line.Length > 0 && !line.StartsWith(prefix + ' '));
@@ -486,7 +485,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
             return "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
-        private string ReadLineASCI(Stream stream)
+        private string ReadLineASCII(Stream stream)
         {
             // The timeout is applied per line. For example, TimeoutSec 30 allows 30000 ms for each
             // read.
@@ -499,15 +498,12 @@ namespace Sysavik.PelroTec.Plugins.Mail
                 {
                     int bytesRead = stream.Read(inBytes, 0, inBytes.Length);
                     byte inByte = inBytes[0];
-                    char inChar = (char) inByte;
                     // Reading one byte at a time consumes nothing past the line. A trailing '\r'
                     // stays in the result. End of stream returns whatever was read, possibly an
                     // empty string.
-                    if (bytesRead != 1 || inChar == '\n')
+                    if (bytesRead != 1 || inByte == '\n')
                     {
-                        ms.Position = 0;
-                        byte[] outBytes = ms.ToArray();
-                        return Encoding.ASCII.GetString(outBytes);
+                        return Encoding.ASCII.GetString(ms.ToArray());
                     }
 
                     ms.WriteByte(inByte);
@@ -518,7 +514,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
         private string ReadAsASCII(Stream stream)
         {
             byte[] inBytes;
-            string sb;
+            string text;
 
             if (stream.CanRead)
             {
@@ -536,9 +532,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
                         ms.Write(inBytes, 0, bytesRead);
                     }
 
-                    ms.Position = 0;
-                    byte[] outBytes = ms.ToArray();
-                    sb = Encoding.ASCII.GetString(outBytes);
+                    text = Encoding.ASCII.GetString(ms.ToArray());
                 }
             }
             else
@@ -546,7 +540,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
                 return "";
             }
 
-            return sb;
+            return text;
         }
 
         /// <summary>
@@ -579,10 +573,10 @@ namespace Sysavik.PelroTec.Plugins.Mail
             {
                 // Copy-then-null closes each object once, even on repeated Close calls. The lock
                 // is reentrant, so callbacks already holding it can call Close.
-                var stream2 = stream;
+                var oldStream = stream;
                 stream = null;
-                if (stream2 != null)
-                    try { stream2.Close(); } catch {}
+                if (oldStream != null)
+                    try { oldStream.Close(); } catch {}
 
                 var tcp = tcpClient;
                 tcpClient = null;
@@ -599,7 +593,7 @@ namespace Sysavik.PelroTec.Plugins.Mail
                 // already ended, so no second error is raised.
                 if (tcpClient != null && stopwatch != null && stopwatch.ElapsedMilliseconds > Options.TimeoutSec * 1000)
                 {
-                    OnError (20, "");
+                    OnError (TimeoutError, "");
                     Close();
                 }
             }

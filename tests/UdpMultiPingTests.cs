@@ -109,18 +109,18 @@ namespace Sysavik.PelroTec.Plugins.Tests {
 	public class UdpMultiPingEditorTests {
 		[Fact]
 		public void UdpEditorKeepsPortLocalPortAndMessage() {
-			var v = TestHost.Edit("UdpPlugin", new[] { "Port=7", "LocalPort=4000", "Message=ping %HOST%" });
-			Assert.Contains("Port=7", v);
-			Assert.Contains("LocalPort=4000", v);
-			Assert.Contains("Message=ping %HOST%", v);
+			var saved = TestHost.Edit("UdpPlugin", new[] { "Port=7", "LocalPort=4000", "Message=ping %HOST%" });
+			Assert.Contains("Port=7", saved);
+			Assert.Contains("LocalPort=4000", saved);
+			Assert.Contains("Message=ping %HOST%", saved);
 		}
 
 		[Fact]
 		public void MultiPingFewerRequestsLowerSufficientResponses() {
-			var v = TestHost.Edit("MultiPingPlugin", new[] { "RequestCount=5", "ResponseCount=4" },
+			var saved = TestHost.Edit("MultiPingPlugin", new[] { "RequestCount=5", "ResponseCount=4" },
 				f => ((NumericUpDown)f.Controls.Find("edCount", true)[0]).Value = 2);
-			Assert.Contains("RequestCount=2", v);
-			Assert.Contains("ResponseCount=2", v);
+			Assert.Contains("RequestCount=2", saved);
+			Assert.Contains("ResponseCount=2", saved);
 		}
 	}
 }
